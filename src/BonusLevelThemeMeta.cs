@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class BonusLevelThemeMeta : CommonThemeMeta{
+    public Texture bonusLevelTexture;
+    public Texture grayScaleTexture;
+}
