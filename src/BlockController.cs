@@ -302,7 +302,7 @@ public class BlockController : MonoBehaviour
                     if (i % 2 == 0)
                     {
                         innerCircle.transform.GetChild(i).GetComponent<MeshRenderer>().material = ColorManager.instance.getIcMaterial();
-                        if (GameManager.instance.gameMode == GameMode.INFINITY_MODE &&
+                        if (GameManager.instance.gameMode == GameMode.NORMAL_MODE &&
                             GameManager.PaintMode &&
                             FirebaseController.UseSingleColorAfterBonusLevel &&
                             GameManager.instance.isFirstLevelAfterBonus() &&
@@ -321,7 +321,7 @@ public class BlockController : MonoBehaviour
                     else
                     {
                         innerCircle.transform.GetChild(i).GetComponent<MeshRenderer>().material = ColorManager.instance.getIc2Material();
-                        if (GameManager.instance.gameMode == GameMode.INFINITY_MODE &&
+                        if (GameManager.instance.gameMode == GameMode.NORMAL_MODE &&
                             GameManager.PaintMode &&
                             FirebaseController.UseSingleColorAfterBonusLevel &&
                             GameManager.instance.isFirstLevelAfterBonus() &&

@@ -290,7 +290,7 @@ public class Blocks : MonoBehaviour {
         // Range(0, 2) yields 0 or 1, so the direction is +1 or -1 with equal chance.
         rotateDir = UnityEngine.Random.Range(0, 2) != 0 ? -1 : 1;
         
-        if(GameManager.instance.gameMode == GameMode.NORMAL)
+        if(GameManager.instance.gameMode == GameMode.NORMAL_MODE)
         {
             // Normal mode scales by the shared GameManager multiplier. Other modes use the local
             // 1.1 factor.
@@ -851,7 +851,7 @@ public class Blocks : MonoBehaviour {
                             continueRotation();
                             // The first stage of normal mode waits in READY_FOR_SHOOT. Every other
                             // case goes straight to INGAME.
-                            if (GameManager.instance.currentStage == 0 && GameManager.instance.gameMode == GameMode.NORMAL)
+                            if (GameManager.instance.currentStage == 0 && GameManager.instance.gameMode == GameMode.NORMAL_MODE)
                             {
                                 GameManager.instance.gameState = GameState.READY_FOR_SHOOT;
                             }
@@ -889,7 +889,7 @@ public class Blocks : MonoBehaviour {
                         {
                             continueRotation();
                             
-                            if (GameManager.instance.currentStage == 0 && GameManager.instance.gameMode == GameMode.NORMAL)
+                            if (GameManager.instance.currentStage == 0 && GameManager.instance.gameMode == GameMode.NORMAL_MODE)
                             {
                                 GameManager.instance.gameState = GameState.READY_FOR_SHOOT;
                             }
@@ -942,7 +942,7 @@ public class Blocks : MonoBehaviour {
                 if (i == 360 / oneSliceDegree - 1)
                 {
                     continueRotation();
-                    if (GameManager.instance.currentStage == 0 && GameManager.instance.gameMode == GameMode.NORMAL)
+                    if (GameManager.instance.currentStage == 0 && GameManager.instance.gameMode == GameMode.NORMAL_MODE)
                     {
                         GameManager.instance.gameState = GameState.READY_FOR_SHOOT;
                     }
@@ -973,7 +973,7 @@ public class Blocks : MonoBehaviour {
                 if (i == 0)
                 {
                     continueRotation(); 
-                    if (GameManager.instance.currentStage == 0 && GameManager.instance.gameMode == GameMode.NORMAL)
+                    if (GameManager.instance.currentStage == 0 && GameManager.instance.gameMode == GameMode.NORMAL_MODE)
                     {
                         GameManager.instance.gameState = GameState.READY_FOR_SHOOT;
                     }

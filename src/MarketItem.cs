@@ -69,7 +69,7 @@ public class MarketItem : MonoBehaviour
         }
         else if (lockState == LockState.active)
         {
-            if (itemType == MarketItemType.Character)
+            if (itemType == MarketItemType.character)
                 SelectCharacter();
             else
                 SelectRoad();
@@ -82,7 +82,7 @@ public class MarketItem : MonoBehaviour
         buyLayerBtn.SetActive(false);
         characterImage.color = Color.white;
         selectLayerBtn.SetActive(false);
-        if (marketItemType == MarketItemType.Character)
+        if (marketItemType == MarketItemType.character)
         {
             charModel.SetActive(false);
         }
@@ -133,7 +133,7 @@ public class MarketItem : MonoBehaviour
             // a lookup for id 1 does not match id 11.
             MarketManager.instance.spendCoin(cost);
             CloseAll();
-            if (marketItemType == MarketItemType.Character)
+            if (marketItemType == MarketItemType.character)
             {
                 MarketManager.instance.UnlockedCharacterIDs += "_" + id.ToString() + "_";
                 SelectCharacter();
@@ -162,7 +162,7 @@ public class MarketItem : MonoBehaviour
         // updated in Normal mode.
         Values.PLAYER_BULLET_INDEX = (int)charFireTypeEnum;
 
-        if (GameManager.instance.gameMode == GameMode.Normal)
+        if (GameManager.instance.gameMode == GameMode.NORMAL_MODE)
         {
             BallPool.instance.ChangeSelectedSkin(Values.PLAYER_BULLET_INDEX);
             PBallPool.instance.ChangeSelectedSkin(Values.PLAYER_BULLET_INDEX);
@@ -186,7 +186,7 @@ public class MarketItem : MonoBehaviour
     {
         selectedImage.SetActive(false);
         selectLayerBtn.SetActive(true);
-        if (marketItemType == MarketItemType.Character)
+        if (marketItemType == MarketItemType.character)
         {
             charModel.SetActive(false);
         }
@@ -205,7 +205,7 @@ public class MarketItem : MonoBehaviour
         }
 
         CloseAll();
-        if (marketItemType == MarketItemType.Character)
+        if (marketItemType == MarketItemType.character)
         {
             MarketManager.instance.UnlockedCharacterIDs += "_" + id.ToString() + "_";
         }

@@ -399,7 +399,7 @@ public class PerfectManager : MonoBehaviour {
         }
         // The glow timer runs only for the non-near-miss mode in the standard game mode outside
         // bonus mode.
-        if (!FirebaseController.isFeverModeEnabledFromRemote() || GameManager.instance.isInBonusMode() || perfectMode.GetType().IsAssignableFrom(typeof(NearMissMode)) || GameManager.instance.gameMode != GameMode.STANDARD) {
+        if (!FirebaseController.isFeverModeEnabledFromRemote() || GameManager.instance.isInBonusMode() || perfectMode.GetType().IsAssignableFrom(typeof(NearMissMode)) || GameManager.instance.gameMode != GameMode.NORMAL_MODE) {
             return;
         }
         if (!isInPerfecMode && GameManager.instance.gameState == GameState.INGAME) {
