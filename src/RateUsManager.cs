@@ -15,9 +15,9 @@ public class RateUsManager : MonoBehaviour {
     }
     void Start () {
 		gameOverCount=0;
+		// AnalyticsManager counts the opens under this key; reading it here keeps one open from
+		// counting twice.
 		GAME_OPEN_COUNT=PlayerPrefs.GetInt("GAME_OPEN_COUNT", 0);
-		GAME_OPEN_COUNT++;
-		PlayerPrefs.SetInt("GAME_OPEN_COUNT", GAME_OPEN_COUNT);
 	}
 	[HideInInspector]
 	public static RateUsManager instance;

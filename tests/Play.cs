@@ -45,6 +45,47 @@ public class Play : IDisposable
         return this;
     }
 
+    /// <summary>
+    /// Plays as a careful player does for up to the given game time, or until done: presses to
+    /// start, then keeps the finger down only while a ball fired now would pass every obstacle
+    /// (each obstacle ring's turn over the ball's flight is judged from its last frame's turn).
+    /// </summary>
+    public void PlaySafely(float seconds, Func<bool> done = null)
+    {
+        var lastAngles = new Dictionary<Blocks, float>();
+        int frames = (int)(seconds / Time.frameDelta);
+        host.Press();
+        for (int i = 0; i < frames && (done == null || !done()); i++)
+        {
+            Input.SetMouseButton(Game.gameState == GameState.INGAME && WayIsClear(lastAngles));
+            Engine.Frame();
+        }
+        host.Release();
+    }
+
+    bool WayIsClear(Dictionary<Blocks, float> lastAngles)
+    {
+        BlockController bc = Game.getCurrentBlockController();
+        if (bc == null || Game.isInBonusMode()) return true;
+        float startZ = Player.instance.basePositionOfPlayer.z + Game.currentStage * Game.spaceBetweenStages + 0.25f;
+        float flight = (bc.explosionPosition.position.z - startZ) / 15f;
+        bool clear = true;
+        foreach (Blocks ring in new[] { bc.outerCircle, bc.outerCircleType1 })
+        {
+            if (!ring.gameObject.activeInHierarchy) continue;
+            float angle = ring.transform.GetChild(0).eulerAngles.z;
+            float turn = lastAngles.TryGetValue(ring, out float last) ? Mathf.DeltaAngle(last, angle) / Time.frameDelta : 0f;
+            lastAngles[ring] = angle;
+            foreach (Transform part in ring.transform)
+            {
+                if (!part.gameObject.activeInHierarchy) continue;
+                float atArrival = Mathf.DeltaAngle(0f, part.eulerAngles.z + turn * (flight + 2 * Time.frameDelta));
+                if (Mathf.Abs(atArrival) < 16f) clear = false;
+            }
+        }
+        return clear;
+    }
+
     static List<KeyValuePair<FieldInfo, object>> SnapshotStatics()
     {
         var list = new List<KeyValuePair<FieldInfo, object>>();

@@ -1,0 +1,62 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class LaunchAndPlayTests
+{
+    [Fact]
+    public void LaunchShowsLoadingThenLevelOneFannedInAndWaitingForATap()
+    {
+        using (var play = new Play(p => FirebaseController.Bonus3ModeActive = true))
+        {
+            Assert.Contains("LoadingPanel(Loading.)", play.State());
+            play.Do("wait 3");
+            Assert.False(Object.FindObjectOfType<LoadingPanel>());
+            Assert.True(Values.Bonus3ActiveStatus);
+            Assert.StartsWith("LEVEL 1 |", play.State());
+            play.Do("wait 3");
+            Assert.Equal(new Vector3(270, 0, 0), Player.instance.cameraContainer.localEulerAngles);
+            BlockController bc = play.Game.getCurrentBlockController();
+            Assert.Equal(36, bc.innerCircle.transform.Cast<Transform>().Count(t => t.gameObject.activeInHierarchy));
+            Assert.Equal(GameState.READY_FOR_SHOOT, play.Game.gameState);
+            Assert.Contains("startPanel", play.State());
+        }
+    }
+
+    [Fact]
+    public void LevelOnePlayedThroughInPaintModeShowsLevelCompleteThenLevelTwo()
+    {
+        using (var play = new Play())
+        {
+            play.Launch();
+            BlockController bc = play.Game.getCurrentBlockController();
+            play.Do("tap\nhold 4");
+            Assert.Equal(36, play.Game.score);
+            Assert.Equal(36, play.Game.BEST_SCORE);
+            Assert.True(bc.innerCircle.transform.Cast<Transform>().All(t => t.GetComponent<TimeFillTrigger>().isPartPainted()));
+            play.Do("wait 2.3");
+            Assert.Contains("levelCompletedPanel", play.State());
+            play.Do("wait 1.5");
+            Assert.Equal(2, play.Game.LEVEL);
+            Assert.StartsWith("LEVEL 2 |", play.State());
+        }
+    }
+
+    [Fact]
+    public void LevelOnePlayedThroughInClassicModeShattersThePartsAndBallsBounceOn()
+    {
+        using (var play = new Play(p => { FirebaseController.PaintModeActive = false; FirebaseController.EnvironmentModeActive = false; }))
+        {
+            play.Launch();
+            Assert.Contains("classic", play.State());
+            play.Do("tap\nhold 1");
+            int hits = play.Game.score;
+            Assert.InRange(hits, 5, 10);
+            Assert.Equal(hits, Exploder.Utils.ExploderSingleton.ExploderInstance.explosions);
+            Assert.True(PBallPool.instance.activeBallList.Count > 0);
+            Assert.Equal(36 - hits, play.Game.getCurrentBlockController().innerCircle.transform.Cast<Transform>().Count(t => t.gameObject.activeSelf));
+            play.Do("hold 4\nwait 4");
+            Assert.Equal(2, play.Game.LEVEL);
+        }
+    }
+}
