@@ -23,6 +23,7 @@ public class Play : IDisposable
     {
         RestoreStatics();
         PlayerPrefs.FilePath = prefs ?? prefsFile;
+        UnityEngine.Random.InitState(1);
         Debug.Writer = TextWriter.Null;
         beforeStart?.Invoke(this);
         host = new Host();
