@@ -41,7 +41,7 @@ public class Play : IDisposable
     /// <summary>Waits through loading until the first ring waits for a tap.</summary>
     public Play Launch()
     {
-        Do("wait 6");
+        for (int i = 0; i < 600 && Game.gameState != GameState.READY_FOR_SHOOT; i++) Engine.Frame();
         Assert.Equal(GameState.READY_FOR_SHOOT, Game.gameState);
         return this;
     }
