@@ -141,7 +141,7 @@ public class Host
             ring == null ? 0 : ring.remainingLife, string.Join(" ", ActivePanels()));
     }
 
-    /// <summary>The panels (fields named …Panel, …PopUp, …Canvas) of the scene's components that show.</summary>
+    /// <summary>The panels (fields named …Panel, marketPanel…, …PopUp, …Canvas) of the scene's components that show.</summary>
     public static IEnumerable<string> ActivePanels()
     {
         var loading = UnityEngine.Object.FindObjectOfType<LoadingPanel>();
@@ -153,8 +153,10 @@ public class Host
             if (!owner) continue;
             foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
-                if (f.FieldType != typeof(GameObject) || !(f.Name.EndsWith("Panel") || f.Name.EndsWith("PopUp") || f.Name.EndsWith("Canvas"))) continue;
-                var go = (GameObject)f.GetValue(owner);
+                bool named = f.Name.EndsWith("Panel") || f.Name.StartsWith("marketPanel") || f.Name.EndsWith("PopUp") || f.Name.EndsWith("Canvas");
+                if (!named || !(f.FieldType == typeof(GameObject) || f.FieldType == typeof(Transform))) continue;
+                object value = f.GetValue(owner);
+                GameObject go = value is Transform t ? (t ? t.gameObject : null) : (GameObject)value;
                 if (go && go.activeInHierarchy && seen.Add(go)) yield return f.Name;
             }
         }

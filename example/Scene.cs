@@ -174,6 +174,8 @@ public class Scene
         }
         foreach (var item in market.marketItemsCharacters) Placeholders.Fill(item);
         foreach (var item in market.marketItemsRoads) Placeholders.Fill(item);
+        ui.charGridPanel.transform.SetParent(ui.marketPanelInner);
+        ui.roadGridPanel.transform.SetParent(ui.marketPanelInner);
         perfect.perfectRoad.SetActive(false);
         perfect.v3GameObject.SetActive(false);
         perfect.magicChargeBlueGo.SetActive(false);
