@@ -346,6 +346,7 @@ public class Scene
         settings.toggleForPaintMode.isOn = true;
         foreach (var field in typeof(SettingsManager).GetFields())
             if (field.FieldType == typeof(GameObject) && field.Name.EndsWith("Panel")) field.SetValue(settings, Child(field.Name, canvas, false));
+        settings.cameraInnerPanel.transform.SetParent(settings.cameraPanel.transform);
         settings.colorPicker = Add<ColorPicker>("colorPicker", canvas);
         foreach (string name in new[] { "customIcMaterial", "customIc2Material", "customIcMaterialForPaintMode", "customIc2MaterialForPaintMode" })
             typeof(SettingsManager).GetField(name).SetValue(settings, Paint(name, Color.white, Color.white));

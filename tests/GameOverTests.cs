@@ -30,6 +30,7 @@ public class GameOverTests
         {
             HitAnObstacle(play);
             Assert.Contains("gameOverPanel", play.State());
+            Assert.True(play.Game.wrongShootParticleSystem.isPlaying);
             play.Do("click UiManager.secondChanceClicked\nwait 0.6");
             Assert.True(play.State().Contains("INGAME") && play.State().Contains("gamePanel"), play.State());
             Assert.Equal(0, play.Game.currentStage);

@@ -36,6 +36,8 @@ public class LaunchAndPlayTests
             Assert.True(bc.innerCircle.transform.Cast<Transform>().All(t => t.GetComponent<TimeFillTrigger>().isPartPainted()));
             play.Do("wait 2.3");
             Assert.Contains("levelCompletedPanel", play.State());
+            var triggers = Player.instance.transform.GetChild(0).GetComponent<Animator>().triggers;
+            Assert.Equal("idle,fire,fly,idle", string.Join(",", triggers));
             play.Do("wait 1.5");
             Assert.Equal(2, play.Game.LEVEL);
             Assert.StartsWith("LEVEL 2 |", play.State());
