@@ -56,7 +56,7 @@ public class Host
                 default: return "unknown command: " + words[0];
             }
         }
-        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is MissingMemberException)
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is MissingMemberException || e is TargetException || e is InvalidCastException || e is OverflowException)
         {
             return "cannot do '" + line.Trim() + "': " + e.Message;
         }

@@ -90,28 +90,30 @@ public class MissionTests
         using (var play = Missions())
         {
             play.Do("click SpecialModeManager.startSpecialModeAsFirstTime\nwait 1.5");
-            Blocks ring = play.Game.getCurrentBlockController().outerCircle;
-            ring.transform.DOPause();
-            ring.transform.localEulerAngles = Vector3.zero;
-            play.Do("hold 0.15\nwait 1.6");
+            ShootIntoAnObstacle(play);
             Assert.True(Special.specialModeWithSecondChancePanel.activeSelf);
             play.Do("click SpecialModeManager.watchAndContinueButtonClicked\nwait 0.6");
             Assert.Equal(GameState.INGAME, play.Game.gameState);
             Assert.DoesNotContain("specialModeFailedPanel", play.State());
-            ring.transform.DOPause();
-            ring.transform.localEulerAngles = Vector3.zero;
-            play.Do("hold 0.15\nwait 1.6");
+            ShootIntoAnObstacle(play);
             Assert.True(Special.specialModeWithoutSecondChancePanel.activeSelf);
             play.Do("wait 3");
             Assert.Equal(GameState.INGAME, play.Game.gameState);
             Assert.Equal(36, play.Game.getCurrentBlockController().innerCircle.remainingLife);
-            ring = play.Game.getCurrentBlockController().outerCircle;
-            ring.transform.DOPause();
-            ring.transform.localEulerAngles = Vector3.zero;
-            play.Do("hold 0.15\nwait 1.6\nclick SpecialModeManager.skipClicked\nwait 1.5");
+            ShootIntoAnObstacle(play);
+            play.Do("click SpecialModeManager.skipClicked\nwait 1.5");
             Assert.DoesNotContain("specialModeFailedPanel", play.State());
             Assert.Equal(GameState.INGAME, play.Game.gameState);
         }
+    }
+
+    /// <summary>Holds the mission's obstacle ring with a part straight ahead, shoots and waits for the panel.</summary>
+    static void ShootIntoAnObstacle(Play play)
+    {
+        Blocks ring = play.Game.getCurrentBlockController().outerCircle;
+        ring.transform.DOPause();
+        ring.transform.localEulerAngles = Vector3.zero;
+        play.Do("hold 0.15\nwait 1.6");
     }
 
     [Fact]

@@ -19,7 +19,7 @@ public class Play : IDisposable
     public readonly Host host;
     public readonly string prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
 
-    public Play(Action<Play> beforeStart = null, bool keepPrefs = false, string prefs = null)
+    public Play(Action<Play> beforeStart = null, string prefs = null)
     {
         RestoreStatics();
         PlayerPrefs.FilePath = prefs ?? prefsFile;
