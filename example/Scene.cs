@@ -15,11 +15,8 @@ using UnityEngine.UI;
 /// </summary>
 public class Scene
 {
-    public const int PartCount = 36;
-    public GameManager gameManager;
-    public Player player;
+    const int PartCount = 36;
     public DragToStart dragToStart;
-    public GameObject blockControllerPrefab;
 
     static T Add<T>(string name, Transform parent = null) where T : Component
     {
@@ -53,14 +50,9 @@ public class Scene
         return JsonConvert.DeserializeObject<T>(File.ReadAllText(Path.Combine(dataFolder, file)), settings);
     }
 
-    public static string DefaultDataFolder()
-    {
-        return Path.Combine(System.AppContext.BaseDirectory, "Data");
-    }
-
     public static Scene Build(string dataFolder = null)
     {
-        dataFolder = dataFolder ?? DefaultDataFolder();
+        dataFolder = dataFolder ?? Path.Combine(System.AppContext.BaseDirectory, "Data");
         var scene = new Scene();
 
         // Camera rig: the container the player moves and shakes, with the main camera in it.
@@ -71,7 +63,7 @@ public class Scene
         camera.gameObject.tag = "MainCamera";
 
         // Managers, in an order under which each Awake finds what it reads.
-        GameManager gm = scene.gameManager = Add<GameManager>("GameManager");
+        GameManager gm = Add<GameManager>("GameManager");
         gm.bonusMultiplier = 10;
         var levelManager = Add<LevelManager>("LevelManager");
         levelManager.customWholeLevelList = Load<List<CustomLevelSystem>>(dataFolder, "CustomWholeLevelList.json");
@@ -108,10 +100,10 @@ public class Scene
         Add<AdManager>("AdManager");
         Add<AnalyticsManager>("AnalyticsManager");
         Add<Purchaser>("Purchaser");
-        Add<RateUsManager>("RateUsManager");
+        var rateUs = Add<RateUsManager>("RateUsManager");
 
         // The player, with one model a market character, in id order.
-        Player player = scene.player = Add<Player>("Player");
+        Player player = Add<Player>("Player");
         player.transform.position = new Vector3(0, 1f, 0);
         player.cameraContainer = cameraContainer;
         var market = Add<MarketManager>("MarketManager");
@@ -134,7 +126,7 @@ public class Scene
             coin.SetActive(false);
             coins.coins.Add(coin.transform);
         }
-        Add<BonusParticleAnimator>("BonusParticleAnimator");
+        var bonusParticles = Add<BonusParticleAnimator>("BonusParticleAnimator");
 
         var ballPool = Add<BallPool>("BallPool");
         ballPool.ballPrefabs = new List<GameObject> { BallPrefab<Ball>("Ball") };
@@ -157,18 +149,18 @@ public class Scene
         var exploder = Add<ExploderObject>("Exploder");
         exploder.gameObject.AddComponent<ExploderSingleton>();
 
-        scene.blockControllerPrefab = gm.blockControllPrefab_WithObstacles = BuildBlockControllerPrefab();
+        gm.blockControllPrefab_WithObstacles = BuildBlockControllerPrefab();
         gm.player = player;
         var scaler = Add<ObjectScaler>("ObjectScaler");
-        scaler.cyclinder = scene.blockControllerPrefab.transform;
-        Add<RoadControlForControl>("RoadControlForControl");
+        scaler.cyclinder = gm.blockControllPrefab_WithObstacles.transform;
+        var roads = Add<RoadControlForControl>("RoadControlForControl");
         scene.dragToStart = Add<DragToStart>("DragToStart");
-        Add<NearMissController>("NearMissController");
-        Add<LoadingPanel>("LoadingPanel").circleList = CircleList();
+        var nearMiss = Add<NearMissController>("NearMissController");
+        var loading = Add<LoadingPanel>("LoadingPanel");
+        loading.circleList = CircleList();
 
         foreach (var component in new Component[] { gm, levelManager, colorManager, ui, sound, settingsPanel, perfect, special, settings, player, market, splash, coins,
-            Object.FindObjectOfType<BonusParticleAnimator>(), scaler, Object.FindObjectOfType<RoadControlForControl>(), Object.FindObjectOfType<NearMissController>(),
-            Object.FindObjectOfType<LoadingPanel>(), Object.FindObjectOfType<RateUsManager>() })
+            bonusParticles, scaler, roads, nearMiss, loading, rateUs })
         {
             Placeholders.Fill(component);
         }

@@ -155,7 +155,6 @@ namespace DG.Tweening
         }
 
         public static int Kill(object targetOrId, bool complete = false) { return Each(targetOrId, t => t.killed = true); }
-        public static int KillAll() { int n = active.Count; foreach (var t in active) t.killed = true; active.Clear(); return n; }
     }
 
     public static class TweenSettingsExtensions
@@ -173,9 +172,7 @@ namespace DG.Tweening
     public static class TweenExtensions
     {
         public static T Play<T>(this T t) where T : Tween { if (t != null) t.playing = true; return t; }
-        public static void Pause(this Tween t) { if (t != null) t.playing = false; }
         public static void Kill(this Tween t, bool complete = false) { if (t != null) t.killed = true; }
-        public static bool IsActive(this Tween t) { return t != null && !t.killed; }
     }
 
     public static class ShortcutExtensions

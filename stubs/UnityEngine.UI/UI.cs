@@ -7,22 +7,12 @@ using UnityEngine.Events;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public class UnityEvent
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke() { foreach (var l in listeners.ToArray()) Engine.Guard(() => l()); }
-        public int listenerCount { get { return listeners.Count; } }
-    }
-
-    public class UnityEvent<T0>
-    {
-        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void Invoke(T0 arg) { foreach (var l in listeners.ToArray()) Engine.Guard(() => l(arg)); }
     }
 }
 
@@ -60,7 +50,6 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        public bool interactable = true;
         public Graphic targetGraphic;
         public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
     }
@@ -73,17 +62,13 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public class ToggleEvent : UnityEvent<bool> { }
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        bool on;
-        public bool isOn { get { return on; } set { if (on == value) return; on = value; onValueChanged.Invoke(value); } }
+        public bool isOn;
     }
 
     public class Slider : Selectable
     {
-        public float minValue = 0f, maxValue = 1f;
         float v;
-        public float value { get { return v; } set { v = Mathf.Clamp(value, minValue, maxValue); } }
+        public float value { get { return v; } set { v = Mathf.Clamp01(value); } }
     }
 
     public class InputField : Selectable

@@ -15,7 +15,6 @@ namespace UnityEngine
             get { return enabled_; }
             set { if (enabled_ == value) return; enabled_ = value; Engine.UpdateActivation(gameObject); }
         }
-        public bool isActiveAndEnabled { get { return enabled_ && gameObject.activeInHierarchy; } }
 
         internal override void CopyEngineState(Component src, Dictionary<Object, Object> map) { enabled_ = ((Behaviour)src).enabled_; }
     }
@@ -35,13 +34,8 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 
         public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.PendingInvoke { target = this, method = methodName, at = Time.time + time }); }
-        public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.target == this && i.method == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Coroutine : YieldInstruction

@@ -37,12 +37,9 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object
         {
             if (original is GameObject go) return (T)(Object)Cloner.Clone(go, out _);
-            if (original is Component c)
-            {
-                Cloner.Clone(c.gameObject, out var map);
-                return (T)map[c];
-            }
-            return (T)original.MemberwiseClone();
+            var component = (Component)(Object)original;
+            Cloner.Clone(component.gameObject, out var map);
+            return (T)map[component];
         }
 
         /// <summary>The first live component of the type on an active object, as Unity finds it.</summary>
@@ -59,7 +56,6 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
-        public static Object Instantiate(Object original) { return Instantiate<Object>(original); }
     }
 
     public class GameObject : Object

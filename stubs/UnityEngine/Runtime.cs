@@ -110,8 +110,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Put(key, value.ToString()); }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) ? v : defaultValue; }
         public static void SetString(string key, string value) { Put(key, value ?? ""); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void Save() { }
     }
 
     public static class Debug
@@ -119,7 +117,6 @@ namespace UnityEngine
         /// <summary>Where the log goes; standard error by default.</summary>
         public static TextWriter Writer = Console.Error;
         public static void Log(object message) { Writer.WriteLine(message); }
-        public static void LogWarning(object message) { Writer.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Writer.WriteLine("Error: " + message); }
     }
 
