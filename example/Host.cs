@@ -112,15 +112,17 @@ public class Host
         if (field == null) throw new MissingMemberException(path);
         object owner = field.IsStatic ? null : UnityEngine.Object.FindObjectOfType(type);
         object current = field.GetValue(owner);
+        string word = value.ToLowerInvariant();
+        bool on = word == "on" || word == "true" || word == "1";
         switch (current)
         {
             case InputField input: input.text = value; break;
-            case Toggle toggle: toggle.isOn = value == "on" || value == "true" || value == "1"; break;
+            case Toggle toggle: toggle.isOn = on; break;
             case Slider slider: slider.value = Seconds(value); break;
             case Dropdown dropdown: dropdown.value = int.Parse(value, CultureInfo.InvariantCulture); break;
             default:
                 Type t = field.FieldType;
-                field.SetValue(owner, t.IsEnum ? Enum.Parse(t, value) : Convert.ChangeType(t == typeof(bool) && value == "on" ? "true" : t == typeof(bool) && value == "off" ? "false" : value, t, CultureInfo.InvariantCulture));
+                field.SetValue(owner, t == typeof(bool) ? on : t.IsEnum ? Enum.Parse(t, value) : Convert.ChangeType(value, t, CultureInfo.InvariantCulture));
                 break;
         }
     }
