@@ -168,6 +168,10 @@ public class Scene
         foreach (var item in market.marketItemsRoads) Placeholders.Fill(item);
         ui.charGridPanel.transform.SetParent(ui.marketPanelInner);
         ui.roadGridPanel.transform.SetParent(ui.marketPanelInner);
+        special.specialModeWithSecondChancePanel.transform.SetParent(special.specialModeFailedPanel.transform);
+        special.specialModeWithoutSecondChancePanel.transform.SetParent(special.specialModeFailedPanel.transform);
+        special.specialModeUpperPanel.transform.SetParent(special.specialModeContainerPanel.transform);
+        foreach (var text in nearMiss.nearTexts) text.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
         perfect.perfectRoad.SetActive(false);
         perfect.v3GameObject.SetActive(false);
         perfect.magicChargeBlueGo.SetActive(false);
@@ -263,8 +267,11 @@ public class Scene
                 ballColorList = new List<Color>(fills),
             });
         }
-        cm.mapLevelThemeMetaList = new List<MapLevelThemeMeta> { new MapLevelThemeMeta { ballColorList = new List<Color>(fills), backgroundMeta = new BackgroundMeta() } };
-        cm.bonusLevelThemeMetaList = new List<BonusLevelThemeMeta> { new BonusLevelThemeMeta { ballColorList = new List<Color>(fills), backgroundMeta = new BackgroundMeta() } };
+        cm.mapLevelThemeMetaList = new List<MapLevelThemeMeta> { new MapLevelThemeMeta { ballColorList = new List<Color>(fills), backgroundMeta = new BackgroundMeta(),
+            levelTexture = new Texture2D(1, 1) { name = "mapLevelTexture" }, roadMaterial = new Material(Shader.Find("mapRoad")) } };
+        cm.bonusLevelThemeMetaList = new List<BonusLevelThemeMeta> { new BonusLevelThemeMeta { ballColorList = new List<Color>(fills), backgroundMeta = new BackgroundMeta(),
+            bonusLevelTexture = new Texture2D(1, 1) { name = "bonusLevelTexture" }, grayScaleTexture = new Texture2D(1, 1) { name = "bonusGrayScaleTexture" },
+            roadMaterial = new Material(Shader.Find("bonusRoad")) } };
         cm.normalLevelRainbow = Paint("normalLevelRainbow", Color.white, Color.white);
         cm.mapliLevelRainbow = Paint("mapliLevelRainbow", Color.white, Color.white);
         cm.worldThemeList = new List<WorldTheme>();

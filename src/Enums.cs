@@ -29,7 +29,7 @@ public enum ShootingType
 }
 
 /// <summary>
-/// The first five are the speed profiles of Blocks.StartRotation; the rest are the patterns of
+/// The first six are the speed profiles of Blocks.StartRotation; the rest are the patterns of
 /// Blocks.StartRotationForCiftEngel, in the order of LevelManager.GetMovementType's ids.
 /// </summary>
 public enum MovementType

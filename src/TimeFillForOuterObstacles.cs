@@ -29,6 +29,6 @@ public class TimeFillForOuterObstacles : MonoBehaviour
         Material material = GetComponent<MeshRenderer>().material;
         DOTween.Kill(material);
         float start = material.GetFloat("_FillAmount");
-        Tweener fill = DOTween.To(x => material.SetFloat("_FillAmount", x), start, target, time).SetEase(Ease.Linear).SetTarget(material);
+        DOTween.To(x => material.SetFloat("_FillAmount", x), start, target, time).SetEase(Ease.Linear).SetTarget(material);
     }
 }

@@ -11,13 +11,11 @@ public class TimeFillTrigger : MonoBehaviour
     private const float FILL_SECONDS = 0.25f;
 
     private bool isPainted;
-    [HideInInspector] public int paintedPartIndex = -1;
     [HideInInspector] public int paintedStation;
 
     public void Reset()
     {
         isPainted = false;
-        paintedPartIndex = -1;
         Material material = GetComponent<MeshRenderer>().material;
         DOTween.Kill(material);
         material.SetFloat("_FillAmount", 0f);
@@ -44,7 +42,6 @@ public class TimeFillTrigger : MonoBehaviour
     public void StartFill(int partIndex, Material imitatorMaterial, int station, System.Action onFilled, bool animate)
     {
         isPainted = true;
-        paintedPartIndex = partIndex;
         paintedStation = station;
         Material material = GetComponent<MeshRenderer>().material;
         if (imitatorMaterial != null && imitatorMaterial.mainTexture != null && !material.HasProperty("_FillColor"))

@@ -61,6 +61,7 @@ public class BonusAndMapTests
             BlockController bc = play.Game.getCurrentBlockController();
             Assert.Same(bc.innerCircle_slice_mesh_map, bc.innerCircle);
             Texture picture = ColorManager.instance.getTextureOfMapLevel();
+            Assert.NotNull(picture);
             Assert.Same(picture, bc.mapLevelMaterial.GetTexture("_FillTex"));
             Assert.Same(picture, bc.innerCircle.transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_FillTex"));
             play.Do("tap\nhold 0.3");
