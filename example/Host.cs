@@ -109,22 +109,30 @@ public class Host
     {
         Split(path, out Type type, out string member);
         FieldInfo field = type.GetField(member, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-        if (field == null) throw new MissingMemberException(path);
-        object owner = field.IsStatic ? null : UnityEngine.Object.FindObjectOfType(type);
-        object current = field.GetValue(owner);
         string word = value.ToLowerInvariant();
         bool on = word == "on" || word == "true" || word == "1";
+        if (field == null)
+        {
+            PropertyInfo property = type.GetProperty(member, BindingFlags.Static | BindingFlags.Public);
+            if (property == null) throw new MissingMemberException(path);
+            property.SetValue(null, Parse(property.PropertyType, value, on));
+            return;
+        }
+        object owner = field.IsStatic ? null : UnityEngine.Object.FindObjectOfType(type);
+        object current = field.GetValue(owner);
         switch (current)
         {
             case InputField input: input.text = value; break;
             case Toggle toggle: toggle.isOn = on; break;
             case Slider slider: slider.value = Seconds(value); break;
             case Dropdown dropdown: dropdown.value = int.Parse(value, CultureInfo.InvariantCulture); break;
-            default:
-                Type t = field.FieldType;
-                field.SetValue(owner, t == typeof(bool) ? on : t.IsEnum ? Enum.Parse(t, value) : Convert.ChangeType(value, t, CultureInfo.InvariantCulture));
-                break;
+            default: field.SetValue(owner, Parse(field.FieldType, value, on)); break;
         }
+    }
+
+    static object Parse(Type t, string value, bool on)
+    {
+        return t == typeof(bool) ? on : t.IsEnum ? Enum.Parse(t, value) : Convert.ChangeType(value, t, CultureInfo.InvariantCulture);
     }
 
     /// <summary>One line: LEVEL, score, best, coins, game state, mode, stage, inner-ring lives, active panels.</summary>

@@ -19,6 +19,20 @@ public static class FirebaseController
     public static int GrayScaleColorId = 0;
 
     /// <summary>
+    /// The remote level group. Its answer is stored in Values.LevelGroupID, where the game reads
+    /// it, and tells GameManager's polling that the value has arrived.
+    /// </summary>
+    public static int LevelGroupID
+    {
+        get { return Values.LevelGroupID; }
+        set
+        {
+            Values.LevelGroupID = value;
+            GameManager.isValueRetrieved = true;
+        }
+    }
+
+    /// <summary>
     /// Missions unlock at this level.
     /// </summary>
     public static int SpecialModeStartLevelValue = 30;

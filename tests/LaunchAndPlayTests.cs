@@ -10,7 +10,9 @@ public class LaunchAndPlayTests
         using (var play = new Play(p => FirebaseController.Bonus3ModeActive = true))
         {
             Assert.Contains("LoadingPanel(Loading.)", play.State());
-            play.Do("wait 3");
+            play.Do("wait 1\nset FirebaseController.LevelGroupID 14\nwait 1.2");
+            Assert.Equal(14, LevelManager.instance.SELECTED_LEVEL_SYSTEM_INDEX);
+            play.Do("wait 0.8");
             Assert.False(Object.FindObjectOfType<LoadingPanel>());
             Assert.True(Values.Bonus3ActiveStatus);
             Assert.StartsWith("LEVEL 1 |", play.State());
@@ -20,6 +22,7 @@ public class LaunchAndPlayTests
             Assert.Equal(36, bc.innerCircle.transform.Cast<Transform>().Count(t => t.gameObject.activeInHierarchy));
             Assert.Equal(GameState.READY_FOR_SHOOT, play.Game.gameState);
             Assert.Contains("startPanel", play.State());
+            Assert.Same(LevelManager.instance.customWholeLevelList[15].levelList[0], play.Game.getCurrentLevelInfo());
         }
     }
 
