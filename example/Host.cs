@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Runs the scene and takes what a person does as typed commands, one a line:
-/// wait S, tap, hold S, key K, click Type.method [n], set Type.field value, state.
+/// wait S, tap, hold S, key K, click Type.method [n], set Type.member value, state.
 /// </summary>
 public class Host
 {
@@ -92,19 +92,25 @@ public class Host
         member = path.Substring(dot + 1);
     }
 
-    /// <summary>Presses a button wired to a handler of the scene's component (with its int argument).</summary>
+    /// <summary>
+    /// Presses a button wired to a handler of the scene's component: n is the handler's int
+    /// argument, or for a handler with none the n-th active component of the type (as made).
+    /// </summary>
     public void Click(string path, string argument = null)
     {
         Split(path, out Type type, out string member);
         MethodInfo method = type.GetMethod(member, BindingFlags.Instance | BindingFlags.Public);
         if (method == null) throw new MissingMemberException(path);
-        UnityEngine.Object target = UnityEngine.Object.FindObjectOfType(type);
-        if (!target) throw new ArgumentException("no active " + type.Name + " in the scene");
-        object[] args = method.GetParameters().Length == 0 ? null : new object[] { int.Parse(argument ?? "0", CultureInfo.InvariantCulture) };
-        Engine.Guard(() => method.Invoke(target, args));
+        int n = int.Parse(argument ?? "0", CultureInfo.InvariantCulture);
+        bool takesArgument = method.GetParameters().Length > 0;
+        UnityEngine.Object[] targets = UnityEngine.Object.FindObjectsOfType(type);
+        int index = takesArgument ? 0 : n;
+        if (index < 0 || index >= targets.Length) throw new ArgumentException("no active " + type.Name + " " + index + " in the scene");
+        object[] args = takesArgument ? new object[] { n } : null;
+        Engine.Guard(() => method.Invoke(targets[index], args));
     }
 
-    /// <summary>Types into or sets the UI control held in a field, or sets a static value (the remote settings).</summary>
+    /// <summary>Types into or sets the UI control held in a field (a colour picker takes R G B [A]), or sets a static value (the remote settings).</summary>
     public void Set(string path, string value)
     {
         Split(path, out Type type, out string member);
@@ -126,6 +132,10 @@ public class Host
             case Toggle toggle: toggle.isOn = on; break;
             case Slider slider: slider.value = Seconds(value); break;
             case Dropdown dropdown: dropdown.value = int.Parse(value, CultureInfo.InvariantCulture); break;
+            case ColorPicker picker:
+                float[] c = value.Split(' ').Select(Seconds).ToArray();
+                picker.CurrentColor = new Color(c[0], c[1], c[2], c.Length > 3 ? c[3] : 1f);
+                break;
             default: field.SetValue(owner, Parse(field.FieldType, value, on)); break;
         }
     }

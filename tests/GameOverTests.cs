@@ -98,6 +98,19 @@ public class GameOverTests
     }
 
     [Fact]
+    public void AnAdTappedWhileItShowsIsTrackedAsClicked()
+    {
+        using (var play = AtLevel(2))
+        {
+            play.Do("set MoPubAndroid.clickNextAd on\nwait 25\nclick SettingsManager.levelSelectionIndexChanged\nwait 2");
+            HitAnObstacle(play);
+            play.Do("set MoPubAndroid.clickNextAd on\nclick UiManager.secondChanceClicked\nwait 0.6");
+            Assert.Equal(new[] { "ADJUST_EVENT_TOKEN_INTERSTITIAL_SHOWN", "ADJUST_EVENT_TOKEN_INTERSTITIAL_CLICKED",
+                "ADJUST_EVENT_TOKEN_REWARDED_SHOWN", "ADJUST_EVENT_TOKEN_REWARDED_CLICKED" }, com.adjust.sdk.Adjust.TrackedEvents);
+        }
+    }
+
+    [Fact]
     public void TheRateUsPopUpShowsOnceFromLevelEightAndKeepsTheAnswer()
     {
         using (var play = AtLevel(8))

@@ -56,8 +56,7 @@ public class SettingsCanvasTests
         using (var play = OpenCanvas(0))
         {
             play.Do("set SettingsManager.customThemeToggle on\nclick SettingsManager.customThemeToggled");
-            Settings.colorPicker.CurrentColor = new Color(0.1f, 0.2f, 0.3f);
-            play.Do("click SettingsManager.colorChangedForCurrentSelection");
+            play.Do("set SettingsManager.colorPicker 0.1 0.2 0.3\nclick SettingsManager.colorChangedForCurrentSelection");
             Assert.Equal(new Color(0.1f, 0.2f, 0.3f), Settings.customIcMaterialForPaintMode.GetColor("_FillColor"));
             Transform part = play.Game.getCurrentBlockController().innerCircle.transform.GetChild(0);
             Assert.Equal(new Color(0.1f, 0.2f, 0.3f), part.GetComponent<MeshRenderer>().sharedMaterial.GetColor("_FillColor"));

@@ -22,7 +22,7 @@ public class ShopSettingsAndAnalyticsTests
             Assert.Contains("ENTERED_STORE", FirebaseAnalytics.LoggedEvents);
             Assert.False(UiManager.instance.marketBtnGO.activeSelf);
             Assert.Equal("2/5", Market.progressText.text);
-            Market.marketItemsCharacters[1].BuyWithCoin();
+            play.Do("click MarketItem.BuyWithCoin 1");
             Assert.Equal(500, Market.userCoinCount);
             Assert.Equal("500", Market.goldText.text);
             Assert.Equal(1, Market.lastSelectedCharacterID);
@@ -30,7 +30,7 @@ public class ShopSettingsAndAnalyticsTests
             Assert.False(Player.instance.transform.GetChild(0).gameObject.activeSelf);
             play.Do("click UiManager.roadsButtonClicked");
             Assert.Same(UiManager.instance.buttonActiveSprite, UiManager.instance.roadsButton.image.sprite);
-            Market.marketItemsRoads[1].BuyWithCoin();
+            play.Do("click MarketItem.BuyWithCoin 4");
             Assert.Same(Market.marketItemsRoads[1].roadMaterial, ColorManager.instance.midCyclinder.GetComponent<MeshRenderer>().sharedMaterial);
             Assert.Equal("4/5", Market.progressText.text);
             Assert.Equal(0.8f, Market.progressBar.fillAmount, 3);
@@ -55,14 +55,13 @@ public class ShopSettingsAndAnalyticsTests
         {
             play.Do("click SettingsManager.resetMoneyClicked");
             Assert.Equal(0, Market.userCoinCount);
-            Market.marketItemsCharacters[1].BuyWithCoin();
-            Market.marketItemsCharacters[2].BuyWithCoin();
+            play.Do("click MarketItem.BuyWithCoin 1\nclick MarketItem.BuyWithCoin 2");
             Assert.Equal("_0_", Market.UnlockedCharacterIDs);
             Assert.False(Market.marketButtonMarker.activeSelf);
             play.Do("click SettingsManager.getMoneyClicked");
             Assert.Equal(500, Market.userCoinCount);
             Assert.True(Market.marketButtonMarker.activeSelf);
-            Market.marketItemsCharacters[2].BuyWithCoin();
+            play.Do("click MarketItem.BuyWithCoin 2");
             Assert.Equal(500, Market.userCoinCount);
         }
     }

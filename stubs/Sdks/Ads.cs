@@ -1,8 +1,9 @@
 // Stand-in for the MoPub and Presage ad networks (an ad service; not rebuilt): the SDK
 // initialises, loads an ad when one is requested (answering a moment later, as a network does),
 // and raises the events a real network raises when one is shown, in their order: a rewarded
-// video shown, reward, closed; an interstitial shown, dismissed. noFill makes every load fail
-// and closeVideoBeforeReward stands for a user who closes a video before its end.
+// video shown, reward, closed; an interstitial shown, dismissed. noFill makes every load fail,
+// closeVideoBeforeReward stands for a user who closes a video before its end, and clickNextAd
+// for a user who taps the next interstitial or rewarded video while it shows.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -66,10 +67,12 @@ public static class MoPubManager
     internal static void InterstitialLoaded(string id) { OnInterstitialLoadedEvent?.Invoke(id); }
     internal static void InterstitialFailed(string id) { OnInterstitialFailedEvent?.Invoke(id, "NO_FILL"); }
     internal static void InterstitialShown(string id) { OnInterstitialShownEvent?.Invoke(id); }
+    internal static void InterstitialClicked(string id) { OnInterstitialClickedEvent?.Invoke(id); }
     internal static void InterstitialDismissed(string id) { OnInterstitialDismissedEvent?.Invoke(id); }
     internal static void RewardedLoaded(string id) { OnRewardedVideoLoadedEvent?.Invoke(id); }
     internal static void RewardedFailed(string id) { OnRewardedVideoFailedEvent?.Invoke(id, "NO_FILL"); }
     internal static void RewardedShown(string id) { OnRewardedVideoShownEvent?.Invoke(id); }
+    internal static void RewardedClicked(string id) { OnRewardedVideoClickedEvent?.Invoke(id); }
     internal static void RewardedReward(string id) { OnRewardedVideoReceivedRewardEvent?.Invoke(id, "coins", 1f); }
     internal static void RewardedClosed(string id) { OnRewardedVideoClosedEvent?.Invoke(id); }
 }
@@ -82,6 +85,8 @@ public static class MoPubAndroid
     public static bool noFill;
     /// <summary>The user closes the next rewarded videos before their end, so no reward is raised.</summary>
     public static bool closeVideoBeforeReward;
+    /// <summary>The user taps the next interstitial or rewarded video that shows.</summary>
+    public static bool clickNextAd;
     public static readonly List<string> banners = new List<string>();
     public static int interstitialsShown, rewardedShown;
     static bool interstitialLoaded, rewardedLoaded;
@@ -135,7 +140,16 @@ public static class MoPubAndroid
         interstitialsShown++;
         Debug.Log("Ad stand-in: interstitial shown");
         MoPubManager.InterstitialShown(id);
+        if (TakeClick()) MoPubManager.InterstitialClicked(id);
         Engine.Schedule(answerDelay, () => { Debug.Log("Ad stand-in: interstitial dismissed"); MoPubManager.InterstitialDismissed(id); });
+    }
+
+    static bool TakeClick()
+    {
+        if (!clickNextAd) return false;
+        clickNextAd = false;
+        Debug.Log("Ad stand-in: ad clicked");
+        return true;
     }
 
     public static void RequestRewardedVideo(string id)
@@ -154,6 +168,7 @@ public static class MoPubAndroid
         rewardedShown++;
         Debug.Log("Ad stand-in: rewarded video shown");
         MoPubManager.RewardedShown(id);
+        if (TakeClick()) MoPubManager.RewardedClicked(id);
         Engine.Schedule(answerDelay, () =>
         {
             if (!closeVideoBeforeReward) { Debug.Log("Ad stand-in: reward"); MoPubManager.RewardedReward(id); }

@@ -42,16 +42,24 @@ namespace UnityEngine
             return (T)map[component];
         }
 
-        /// <summary>The first live component of the type on an active object, as Unity finds it.</summary>
-        public static Object FindObjectOfType(Type type)
+        /// <summary>The live components of the type on active objects, in the order they were made.</summary>
+        public static Object[] FindObjectsOfType(Type type)
         {
+            var found = new List<Object>();
             foreach (var go in Engine.objects)
                 if (!go.isAsset && !go.destroyed && go.activeInHierarchy)
                 {
                     var c = go.GetComponent(type);
-                    if (c != null) return c;
+                    if (c != null) found.Add(c);
                 }
-            return null;
+            return found.ToArray();
+        }
+
+        /// <summary>The first live component of the type on an active object, as Unity finds it.</summary>
+        public static Object FindObjectOfType(Type type)
+        {
+            Object[] found = FindObjectsOfType(type);
+            return found.Length > 0 ? found[0] : null;
         }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
