@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -45,21 +46,23 @@ namespace UnityEngine
         /// <summary>The live components of the type on active objects, in the order they were made.</summary>
         public static Object[] FindObjectsOfType(Type type)
         {
-            var found = new List<Object>();
-            foreach (var go in Engine.objects)
-                if (!go.isAsset && !go.destroyed && go.activeInHierarchy)
-                {
-                    var c = go.GetComponent(type);
-                    if (c != null) found.Add(c);
-                }
-            return found.ToArray();
+            return Live(type).ToArray();
         }
 
         /// <summary>The first live component of the type on an active object, as Unity finds it.</summary>
         public static Object FindObjectOfType(Type type)
         {
-            Object[] found = FindObjectsOfType(type);
-            return found.Length > 0 ? found[0] : null;
+            return Live(type).FirstOrDefault();
+        }
+
+        static IEnumerable<Object> Live(Type type)
+        {
+            foreach (var go in Engine.objects)
+                if (!go.isAsset && !go.destroyed && go.activeInHierarchy)
+                {
+                    var c = go.GetComponent(type);
+                    if (c != null) yield return c;
+                }
         }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
