@@ -155,7 +155,10 @@ public class AdManager : MonoBehaviour
 
     private void SdkInitialized()
     {
-        MoPubAndroid.PartnerApi.GrantConsent();
+        // Consent is granted for the user only where GDPR does not apply; elsewhere the SDK's own
+        // consent status stands.
+        if (MoPubAndroid.IsGdprApplicable == false)
+            MoPubAndroid.PartnerApi.GrantConsent();
         UpdateConsentValues();
 
         // Rewarded videos load regardless of NoAds. Interstitials and banners load only when ads

@@ -94,6 +94,12 @@ public class GameOverTests
             play.Do("wait 1\nclick SettingsManager.levelSelectionIndexChanged");
             Assert.Equal(1, MoPubAndroid.interstitialsShown);
             Assert.Single(MoPubAndroid.banners);
+            Assert.Equal(MoPubBase.Consent.Status.Consented, MoPubAndroid.CurrentConsentStatus);
+        }
+        using (var play = AtLevel(2, p => MoPubAndroid.gdprApplicable = true))
+        {
+            Assert.Equal(MoPubBase.Consent.Status.Unknown, MoPubAndroid.CurrentConsentStatus);
+            Assert.True(AdManager.instance.isRewardedReady());
         }
     }
 

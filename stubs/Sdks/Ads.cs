@@ -3,7 +3,8 @@
 // and raises the events a real network raises when one is shown, in their order: a rewarded
 // video shown, reward, closed; an interstitial shown, dismissed. noFill makes every load fail,
 // closeVideoBeforeReward stands for a user who closes a video before its end, and clickNextAd
-// for a user who taps the next interstitial or rewarded video while it shows.
+// for a user who taps the next interstitial or rewarded video while it shows. gdprApplicable
+// stands for a user in a region where GDPR applies: consent then stays unknown until granted.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -87,19 +88,22 @@ public static class MoPubAndroid
     public static bool closeVideoBeforeReward;
     /// <summary>The user taps the next interstitial or rewarded video that shows.</summary>
     public static bool clickNextAd;
+    /// <summary>The user is in a region where GDPR applies.</summary>
+    public static bool gdprApplicable;
+    static bool consentGranted;
     public static readonly List<string> banners = new List<string>();
     public static int interstitialsShown, rewardedShown;
     static bool interstitialLoaded, rewardedLoaded;
 
     public static class PartnerApi
     {
-        public static void GrantConsent() { Debug.Log("Ad stand-in: consent granted"); }
+        public static void GrantConsent() { consentGranted = true; Debug.Log("Ad stand-in: consent granted"); }
     }
 
-    public static bool CanCollectPersonalInfo { get { return true; } }
-    public static MoPubBase.Consent.Status CurrentConsentStatus { get { return MoPubBase.Consent.Status.Consented; } }
-    public static bool ShouldShowConsentDialog { get { return false; } }
-    public static bool? IsGdprApplicable { get { return false; } }
+    public static bool CanCollectPersonalInfo { get { return consentGranted || !gdprApplicable; } }
+    public static MoPubBase.Consent.Status CurrentConsentStatus { get { return consentGranted ? MoPubBase.Consent.Status.Consented : MoPubBase.Consent.Status.Unknown; } }
+    public static bool ShouldShowConsentDialog { get { return gdprApplicable && !consentGranted; } }
+    public static bool? IsGdprApplicable { get { return gdprApplicable; } }
 
     public static void InitializeSdk(MoPubBase.SdkConfiguration config)
     {
