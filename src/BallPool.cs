@@ -98,13 +98,13 @@ public class BallPool : MonoBehaviour
     }
 
     /// <summary>
-    /// The counter caps the loop at 99 releases. That guard ends the loop even if a release fails
-    /// to shrink the active list.
+    /// The counter caps the loop at the number of balls active when it starts. That guard ends the
+    /// loop even if a release fails to shrink the active list.
     /// </summary>
     public void deActiveAllBalls()
     {
-        int count = 0;
-        while (activeBallList.Count > 0 && count < 99)
+        int count = 0, max = activeBallList.Count;
+        while (activeBallList.Count > 0 && count < max)
         {
             count++;
             aBallDestroyed(activeBallList[0]);

@@ -24,7 +24,9 @@ public class PBall : MonoBehaviour
         }
         _rigidbody.AddForce(force);
 
-        // Kill can fire twice, here and from the edge check. The pool ignores the second call.
+        // Kill can fire twice, here and from the edge check; the pool ignores the second call. A
+        // Kill left over from the ball's previous life is cancelled first.
+        CancelInvoke("Kill");
         Invoke("Kill", lifeTime);
     }
 

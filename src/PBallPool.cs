@@ -78,7 +78,8 @@ public class PBallPool : MonoBehaviour
         {
             GameObject tmp = Instantiate(ballPrefab);
             tmp.transform.position = new Vector3(9999, 9999, 0);
-            tmp.SetActive(false);
+            // Active, as a pooled ball is when handed out.
+            tmp.SetActive(true);
 
             PBall t = tmp.GetComponent<PBall>();
 
@@ -100,9 +101,9 @@ public class PBallPool : MonoBehaviour
 
     public void deActiveAllBalls()
     {
-        int x = 0;
+        int x = 0, max = activeBallList.Count;
 
-        while (activeBallList.Count > 0 && x < 99)
+        while (activeBallList.Count > 0 && x < max)
         {
             x++;
             aBallDestroyed(activeBallList[0]);

@@ -107,10 +107,10 @@ public class PaintBallPool : MonoBehaviour
 
     public void deActiveAllBalls()
     {
-        int x = 0;
+        int x = 0, max = activeBallList.Count;
 
-        // Stops after 99 releases. Any active balls beyond that stay active.
-        while (activeBallList.Count > 0 && x < 99)
+        // Stops after as many releases as there were active balls.
+        while (activeBallList.Count > 0 && x < max)
         {
             x++;
             aBallDestroyed(activeBallList[0]);

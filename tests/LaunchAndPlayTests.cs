@@ -62,6 +62,12 @@ public class LaunchAndPlayTests
             Assert.Equal(36 - hits, play.Game.getCurrentBlockController().innerCircle.transform.Cast<Transform>().Count(t => t.gameObject.activeSelf));
             play.Do("hold 4\nwait 4");
             Assert.Equal(2, play.Game.LEVEL);
+            for (int i = 0; i < 120; i++) { BallPool.instance.getABall(); PBallPool.instance.getABall(); }
+            Assert.True(PBallPool.instance.activeBallList[119].gameObject.activeSelf);
+            BallPool.instance.deActiveAllBalls();
+            Assert.Empty(BallPool.instance.activeBallList);
+            PBallPool.instance.deActiveAllBalls();
+            Assert.Empty(PBallPool.instance.activeBallList);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Behaviour and MonoBehaviour: the lifecycle methods are found by name
-// as Unity does, coroutines run by name (with an argument) or by enumerator, Invoke by name.
+// as Unity does, coroutines run by name (with an argument) or by enumerator, Invoke and CancelInvoke by name.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,6 +36,8 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
 
         public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.PendingInvoke { target = this, method = methodName, at = Time.time + time }); }
+
+        public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => ReferenceEquals(i.target, this) && i.method == methodName); }
     }
 
     public class Coroutine : YieldInstruction
