@@ -121,10 +121,11 @@ public class LevelManager : MonoBehaviour
         {
             int levelIndex = GameManager.instance.getObstacleNormalLevelExactIndex();
 
-            // Indexes past the end restart from the middle of the list. For example, with 20
-            // levels an index of 20 gives (10 + 20) % 20 = 10.
+            // Indexes past the end restart from the middle of the list and loop over its second
+            // half. For example, with 20 levels an index of 20 gives 10 + (20 - 20) % 10 = 10, and
+            // 29 gives 10 + (29 - 20) % 10 = 19.
             if (levelIndex >= levelList.levelList.Count)
-                levelIndex = (levelList.levelList.Count / 2 + levelIndex) % levelList.levelList.Count;
+                levelIndex = levelList.levelList.Count / 2 + (levelIndex - levelList.levelList.Count) % (levelList.levelList.Count - levelList.levelList.Count / 2);
 
 
             return levelList.levelList[levelIndex];

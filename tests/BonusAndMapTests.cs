@@ -45,6 +45,8 @@ public class BonusAndMapTests
             PlayerPrefs.SetInt("LEVEL", 6);
             Assert.Equal(3, play.Game.getNormalLevelExactIndex());
             Assert.Equal(4, play.Game.getObstacleNormalLevelExactIndex());
+            PlayerPrefs.SetInt("LEVEL", 23);
+            Assert.Same(LevelManager.instance.customWholeLevelList[12].levelList[8], LevelManager.instance.getLevelInfo());
         }
         using (var play = new Play(p => FirebaseController.Bonus3ModeActive = true).Launch())
         {
