@@ -347,7 +347,7 @@ public class Scene
             if (field.FieldType == typeof(GameObject) && field.Name.EndsWith("Panel")) field.SetValue(settings, Child(field.Name, canvas, false));
         settings.cameraInnerPanel.transform.SetParent(settings.cameraPanel.transform);
         settings.colorPicker = Add<ColorPicker>("colorPicker", canvas);
-        foreach (string name in new[] { "customIcMaterial", "customIc2Material", "customIcMaterialForPaintMode", "customIc2MaterialForPaintMode" })
+        foreach (string name in new[] { "customIcMaterial", "customIc2Material", "customIcMaterialForPaintMode", "customIc2MaterialForPaintMode", "customOrtaMaterial", "customOrtaMaterialForPaintMode" })
             typeof(SettingsManager).GetField(name).SetValue(settings, Paint(name, Color.white, Color.white));
         settings.customDisMaterial = Paint("customDisMaterial", Color.black, Color.black);
         settings.customDisMaterialForPaintMode = Paint("customDisMaterialForPaintMode", Color.black, Color.black);

@@ -403,7 +403,7 @@ public class SettingsManager : MonoBehaviour {
 			}
 		} else if (dropDownMaterial.value == 2) {
 			if (ColorManager.instance.getIc2Material()!=null) {
-				if (ColorManager.instance.getIcMaterial().HasProperty("_FillColor")) {
+				if (ColorManager.instance.getIc2Material().HasProperty("_FillColor")) {
 					colorPicker.CurrentColor = ColorManager.instance.getIc2Material().GetColor("_FillColor");
 				} else {
 					colorPicker.CurrentColor = ColorManager.instance.getIc2Material().color;
@@ -411,7 +411,7 @@ public class SettingsManager : MonoBehaviour {
 			}
 		} else if (dropDownMaterial.value == 3) {
 			if (ColorManager.instance.getIc2Material()!=null) {
-				if (ColorManager.instance.getIcMaterial().HasProperty("_FillRimColor")) {
+				if (ColorManager.instance.getIc2Material().HasProperty("_FillRimColor")) {
 					colorPicker.CurrentColor = ColorManager.instance.getIc2Material().GetColor("_FillRimColor");
 				} else {
 					colorPicker.CurrentColor = ColorManager.instance.getIc2Material().GetColor("_RimColor");
@@ -484,10 +484,10 @@ public class SettingsManager : MonoBehaviour {
 						customDisMaterialForPaintMode.color = colorPicker.CurrentColor;
 					}
 				} else if (dropDownMaterial.value == 5) {
-					if (customDisMaterialForPaintMode.HasProperty("_RimColor")) {
-						customDisMaterialForPaintMode.SetColor ("_RimColor", colorPicker.CurrentColor);
+					if (customOrtaMaterialForPaintMode.HasProperty("_RimColor")) {
+						customOrtaMaterialForPaintMode.SetColor ("_RimColor", colorPicker.CurrentColor);
 					} else {
-						customDisMaterialForPaintMode.SetColor ("_FillRimColor", colorPicker.CurrentColor);
+						customOrtaMaterialForPaintMode.SetColor ("_FillRimColor", colorPicker.CurrentColor);
 					}
 				}
 
@@ -526,10 +526,10 @@ public class SettingsManager : MonoBehaviour {
 						customDisMaterial.color = colorPicker.CurrentColor;
 					}
 				} else if (dropDownMaterial.value == 5) {
-					if (customDisMaterial.HasProperty("_RimColor")) {
-						customDisMaterial.SetColor ("_RimColor", colorPicker.CurrentColor);
+					if (customOrtaMaterial.HasProperty("_RimColor")) {
+						customOrtaMaterial.SetColor ("_RimColor", colorPicker.CurrentColor);
 					} else {
-						customDisMaterial.SetColor ("_FillRimColor", colorPicker.CurrentColor);
+						customOrtaMaterial.SetColor ("_FillRimColor", colorPicker.CurrentColor);
 					}
 				}
 

@@ -60,6 +60,11 @@ public class SettingsCanvasTests
             Assert.Equal(new Color(0.1f, 0.2f, 0.3f), Settings.customIcMaterialForPaintMode.GetColor("_FillColor"));
             Transform part = play.Game.getCurrentBlockController().innerCircle.transform.GetChild(0);
             Assert.Equal(new Color(0.1f, 0.2f, 0.3f), part.GetComponent<MeshRenderer>().sharedMaterial.GetColor("_FillColor"));
+            play.Do("set SettingsManager.dropDownMaterial 5\nset SettingsManager.colorPicker 0.4 0.5 0.6\nclick SettingsManager.colorChangedForCurrentSelection");
+            Assert.Equal(new Color(0.4f, 0.5f, 0.6f), ColorManager.instance.getOrtaMaterial().GetColor("_RimColor"));
+            play.Do("set SettingsManager.toggleForPaintMode off\nclick SettingsManager.toggleStateChangedMode");
+            play.Do("set SettingsManager.colorPicker 0.7 0.8 0.9\nclick SettingsManager.colorChangedForCurrentSelection");
+            Assert.Equal(new Color(0.7f, 0.8f, 0.9f), ColorManager.instance.getOrtaMaterial().GetColor("_RimColor"));
             play.Do("set SettingsManager.customBgToggle on\nclick SettingsManager.customBgToggled");
             Assert.Equal(6, Settings.dropDownMaterial.value);
             Settings.colorPicker.CurrentColor = Color.yellow;
