@@ -381,6 +381,9 @@ public class SpecialModeManager : MonoBehaviour
     public void specialModeExitButtonClicked()
     {
         stopTimer();
+        // A failed or completed mission may still have its restart or next mission pending.
+        CancelInvoke("delaylyGoLevelAgain");
+        CancelInvoke("playNextLevelButtonClicked");
         
         if (goldContainer != null)
         {

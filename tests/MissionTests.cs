@@ -4,10 +4,11 @@ using Xunit;
 
 public class MissionTests
 {
-    static Play Missions(int level = 30, int mission = 1, bool warned = false)
+    static Play Missions(int level = 30, int mission = 1, bool warned = false, System.Action<Play> before = null)
     {
         return new Play(p =>
         {
+            before?.Invoke(p);
             PlayerPrefs.SetInt("LEVEL", level);
             PlayerPrefs.SetInt("HAS_RATED", 1);
             PlayerPrefs.SetInt("LAST_COMPLETED_SPECIAL_MODE_LEVEL_INDEX", mission);
@@ -104,6 +105,26 @@ public class MissionTests
             play.Do("click SpecialModeManager.skipClicked\nwait 1.5");
             Assert.DoesNotContain("specialModeFailedPanel", play.State());
             Assert.Equal(GameState.INGAME, play.Game.gameState);
+        }
+    }
+
+    [Fact]
+    public void ExitingRightAfterAMissionEndsStartsNoFurtherMission()
+    {
+        using (var play = Missions())
+        {
+            play.Do("click SpecialModeManager.startSpecialModeAsFirstTime\nwait 1.5");
+            play.PlaySafely(20f, () => play.State().Contains("specialModeCompletedPanel"));
+            play.Do("click SpecialModeManager.specialModeExitButtonClicked\nwait 2");
+            Assert.Contains("NORMAL_MODE", play.State());
+        }
+        using (var play = Missions(before: p => MoPubAndroid.noFill = true))
+        {
+            play.Do("click SpecialModeManager.startSpecialModeAsFirstTime\nwait 1.5");
+            ShootIntoAnObstacle(play);
+            Assert.True(Special.specialModeWithoutSecondChancePanel.activeSelf);
+            play.Do("click SpecialModeManager.specialModeExitButtonClicked\nwait 2");
+            Assert.Contains("NORMAL_MODE", play.State());
         }
     }
 
