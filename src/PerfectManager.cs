@@ -480,10 +480,9 @@ public class PerfectManager : MonoBehaviour {
         // faster than normal shots.
         for (int i = 0; i < 35; ++i) {
             yield return new WaitForSeconds(Player.instance.TIME_INTERVAL_BETWEEN_TWO_BALL / bolen);
-            GameObject _ballGo = Instantiate(particlePrefabs[prefabIndex++ % particlePrefabs.Count]);
-            // prefabIndex is incremented twice per loop, and the explosion list is indexed by the
-            // particle list's count.
-            GameObject explosionParticleGo = Instantiate(explosionParticlePrefabs[prefabIndex++ % particlePrefabs.Count]);
+            // The particle and its explosion take the same index, each within its own list.
+            GameObject _ballGo = Instantiate(particlePrefabs[prefabIndex % particlePrefabs.Count]);
+            GameObject explosionParticleGo = Instantiate(explosionParticlePrefabs[prefabIndex++ % explosionParticlePrefabs.Count]);
             _ballGo.transform.position = Player.instance.transform.position - new Vector3(0, 0, dis_Z);
             if (bc != null) {
                 explosionParticleGo.transform.position = new Vector3(0, 0.85f, bc.transform.position.z - 0.45f);

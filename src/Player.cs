@@ -199,7 +199,7 @@ public class Player : MonoBehaviour
 		}
 
 		if(GameManager.instance.gameMode==GameMode.SPECIAL_MODE){
-			if(SpecialModeManager.instance.isThereABallLimit() && remainingBallCount==0)
+			if(SpecialModeManager.instance.isThereABallLimit() && remainingBallCount==0 && !Input.GetMouseButtonUp(0))
 				return;
 		}
 		if(GameManager.instance.gameMode==GameMode.SPECIAL_MODE)

@@ -96,9 +96,10 @@ public class SettingsPanel : MonoBehaviour
 
 	public void hideSettingsPanel()
 	{
-		// Forcing true makes the next call collapse the menu whatever its state, unless a fade is
-		// already running.
-		settingsOn = true;
+		// Forcing true makes the next call collapse the menu whatever its state. While a fade is
+		// running, the call is ignored and the state is left as it is.
+		if (!isAnimationPlaying)
+			settingsOn = true;
 		SettingsButtonClicked();
 	}
 

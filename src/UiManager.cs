@@ -145,6 +145,8 @@ public class UiManager : MonoBehaviour
             }
             else
             {
+                bonusLevelBG.sprite = bonus5BG;
+                bonusLevelFillFg.sprite = bonus5Fill;
                 if (level % 5 == 1)
                 {
                     bonusLevelFillFg.fillAmount = 0;
