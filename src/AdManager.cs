@@ -65,7 +65,7 @@ public class AdManager : MonoBehaviour
     private void OnEnable()
     {
         // Setup event subscribers
-        MoPubManager.OnSdkInitalizedEvent += OnSdkInitializedEvent;
+        MoPubManager.OnSdkInitializedEvent += OnSdkInitializedEvent;
 
         MoPubManager.OnConsentStatusChangedEvent += OnConsentStatusChangedEvent;
         MoPubManager.OnConsentDialogLoadedEvent += OnConsentDialogLoadedEvent;
@@ -99,7 +99,7 @@ public class AdManager : MonoBehaviour
     private void OnDisable()
     {
         // Remove event subscribers
-        MoPubManager.OnSdkInitalizedEvent -= OnSdkInitializedEvent;
+        MoPubManager.OnSdkInitializedEvent -= OnSdkInitializedEvent;
 
         MoPubManager.OnConsentStatusChangedEvent -= OnConsentStatusChangedEvent;
         MoPubManager.OnConsentDialogLoadedEvent -= OnConsentDialogLoadedEvent;

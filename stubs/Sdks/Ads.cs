@@ -45,7 +45,7 @@ public class MoPubBase
 
 public static class MoPubManager
 {
-    public static event Action<string> OnSdkInitalizedEvent;
+    public static event Action<string> OnSdkInitializedEvent;
     public static event Action<MoPubBase.Consent.Status, MoPubBase.Consent.Status, bool> OnConsentStatusChangedEvent;
     public static event Action OnConsentDialogLoadedEvent;
     public static event Action<string> OnConsentDialogFailedEvent;
@@ -63,7 +63,7 @@ public static class MoPubManager
     public static event Action<string, string, float> OnRewardedVideoReceivedRewardEvent;
     public static event Action<string> OnRewardedVideoClosedEvent, OnRewardedVideoLeavingApplicationEvent;
 
-    internal static void SdkInitialized(string id) { OnSdkInitalizedEvent?.Invoke(id); }
+    internal static void SdkInitialized(string id) { OnSdkInitializedEvent?.Invoke(id); }
     internal static void AdLoaded(string id) { OnAdLoadedEvent?.Invoke(id, 50f); }
     internal static void InterstitialLoaded(string id) { OnInterstitialLoadedEvent?.Invoke(id); }
     internal static void InterstitialFailed(string id) { OnInterstitialFailedEvent?.Invoke(id, "NO_FILL"); }
