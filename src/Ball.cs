@@ -51,7 +51,7 @@ public class Ball : MonoBehaviour
         var seconds = Time.deltaTime;
         var position = _transform.position;
         var nextPos = position + new Vector3(0, 0, Time.deltaTime * 15f);
-        var timeLeft = seconds * 15f;
+        var stepDistance = seconds * 15f;
 
         // With no active block controller, the ball does not move this frame.
         if (GameManager.instance.getCurrentBlockController() == null)
@@ -65,8 +65,8 @@ public class Ball : MonoBehaviour
             // Time left until the ball reaches the explosion plane. For example, 0.12 units away
             // with deltaTime 0.02 (a 0.3 step) gives 0.12 / 0.3 * 0.02 = 0.008 s, which equals
             // distance / 15.
-            float m = (distanceToExplosionPointFromBallPos / timeLeft) * seconds;
-            GameManager.instance.CheckForCollision(m, this, nextPos);
+            float timeToExplosionPlane = (distanceToExplosionPointFromBallPos / stepDistance) * seconds;
+            GameManager.instance.CheckForCollision(timeToExplosionPlane, this, nextPos);
 
             // The ball is handed back to the pool that matches the current mode.
             if (GameManager.PaintMode)

@@ -160,15 +160,15 @@ public class BlockController : MonoBehaviour
             mapLevelMaterial.SetTexture("_MainTex", ColorManager.instance.getGrayTextureOfBonusLevel() );
             // The imitator material shows the same fill texture as the ring material.
             mapLevelImitatorMaterial.mainTexture = mapLevelMaterial.GetTexture("_FillTex");
-            foreach (Transform tarRayicikCouple in bonusCircle.transform)
+            foreach (Transform part in bonusCircle.transform)
             {
-                if (tarRayicikCouple.GetComponent<MeshRenderer>() != null)
+                if (part.GetComponent<MeshRenderer>() != null)
                 {
                     // sharedMaterial is used, so every block shares one material and the textures
                     // set above reach all of them.
-                    tarRayicikCouple.GetComponent<MeshRenderer>().sharedMaterial = mapLevelMaterial;
+                    part.GetComponent<MeshRenderer>().sharedMaterial = mapLevelMaterial;
                     if (GameManager.PaintMode)
-                        tarRayicikCouple.gameObject.GetComponent<TimeFillTrigger>().Reset();
+                        part.gameObject.GetComponent<TimeFillTrigger>().Reset();
                 }
             }
         }
@@ -181,13 +181,13 @@ public class BlockController : MonoBehaviour
                 mapLevelMaterial.SetTexture("_FillMap", innerCircle.fillAnimationTextureGrayScale);
                 mapLevelMaterial.SetTexture("_MainTex", ColorManager.instance.greyTextureOfMapLevel);
                 mapLevelImitatorMaterial.mainTexture = mapLevelMaterial.GetTexture("_FillTex");
-                foreach (Transform tarRayicikCouple in innerCircle.transform)
+                foreach (Transform part in innerCircle.transform)
                 {
-                    if (tarRayicikCouple.GetComponent<MeshRenderer>() != null)
+                    if (part.GetComponent<MeshRenderer>() != null)
                     {
-                        tarRayicikCouple.GetComponent<MeshRenderer>().sharedMaterial = mapLevelMaterial;
+                        part.GetComponent<MeshRenderer>().sharedMaterial = mapLevelMaterial;
                         if (GameManager.PaintMode)
-                            tarRayicikCouple.gameObject.GetComponent<TimeFillTrigger>().Reset();
+                            part.gameObject.GetComponent<TimeFillTrigger>().Reset();
                     }
                 }
             }
@@ -277,8 +277,8 @@ public class BlockController : MonoBehaviour
             float innerCircle_blockRemainsScore = 0f, outerCircle_blockRemainsScore = 0f;
             innerCircle.remainingLife = 0;
             innerCircle.partCount = 0;
-            innerCircle.setStangeInfo(currentStageInfo);
-            outerCircle.setStangeInfo(currentStageInfo);
+            innerCircle.setStageInfo(currentStageInfo);
+            outerCircle.setStageInfo(currentStageInfo);
             for (int i = 0; i < innerCircle.transform.childCount; i++)
             {
                 if (i >= 36)
@@ -512,14 +512,14 @@ public class BlockController : MonoBehaviour
             ColorManager.instance.mapliLevelRainbow.SetFloat("_FillAmount",0f);
             for (int j = 0; j < 36; j++)
             {
-                Material tarRayicikMaterial = tr.GetChild(j).GetComponent<MeshRenderer>().material;
+                Material partMaterial = tr.GetChild(j).GetComponent<MeshRenderer>().material;
                 tr.GetChild(j).GetComponent<MeshRenderer>().material = ColorManager.instance.mapliLevelRainbow;
-                Material rainbowRayicikMaterial = tr.GetChild(j).GetComponent<MeshRenderer>().material;
+                Material rainbowPartMaterial = tr.GetChild(j).GetComponent<MeshRenderer>().material;
                 // Only blocks with index up to 36 - remainingLife keep their old look on the
                 // rainbow material. With 10 lives left, blocks 0 to 26 keep it.
                 if (36-innerCircle.remainingLife>=j)
                 {
-                    rainbowRayicikMaterial.SetTexture("_MainTex",tarRayicikMaterial.mainTexture);
+                    rainbowPartMaterial.SetTexture("_MainTex",partMaterial.mainTexture);
                 }
             }
             // The fill starts at the first block still unpainted and wraps modulo 36 to cover all
@@ -559,16 +559,16 @@ public class BlockController : MonoBehaviour
             ColorManager.instance.normalLevelRainbow.SetFloat("_FillAmount", 0f);
             for (int j = 0; j < 36; j++)
             {
-                Material tarRayicikMaterial = tr.GetChild(j).GetComponent<MeshRenderer>().material;
+                Material partMaterial = tr.GetChild(j).GetComponent<MeshRenderer>().material;
                 tr.GetChild(j).GetComponent<MeshRenderer>().material = ColorManager.instance.normalLevelRainbow;
-                Material rainbowRayicikMaterial = tr.GetChild(j).GetComponent<MeshRenderer>().material;
+                Material rainbowPartMaterial = tr.GetChild(j).GetComponent<MeshRenderer>().material;
                 if (36 - innerCircle.remainingLife >= j)
                 {
-                    rainbowRayicikMaterial.SetColor("_Color", tarRayicikMaterial.GetColor("_FillColor"));
-                    Color rimColor = tarRayicikMaterial.GetColor("_FillRimColor");
+                    rainbowPartMaterial.SetColor("_Color", partMaterial.GetColor("_FillColor"));
+                    Color rimColor = partMaterial.GetColor("_FillRimColor");
                     // The rim colour is set to alpha 128/255, about half transparent.
                     rimColor.a = (128f/255f);
-                    rainbowRayicikMaterial.SetColor("_RimColor", rimColor);
+                    rainbowPartMaterial.SetColor("_RimColor", rimColor);
                 }
             }
             int startPoint = 36 - innerCircle.remainingLife;

@@ -68,7 +68,7 @@ public class Blocks : MonoBehaviour {
         blockController = _blockController;
     }
     
-    public void setStangeInfo(StageInfo stageInfo)
+    public void setStageInfo(StageInfo stageInfo)
     {
         // Starting a normal stage drops any bonus info, and setBonusStageInfo does the reverse.
         // Only one of the two is ever set.
@@ -281,7 +281,7 @@ public class Blocks : MonoBehaviour {
         }
         //random rotate direction
         
-        float doubleDurationMultipllier = 1.1f;
+        float doubleDurationMultiplier = 1.1f;
         
         // The rotation tweens below all add to the current localEulerAngles, so the ring is reset
         // to -90 first. Every pattern then starts from the same angle.
@@ -298,7 +298,7 @@ public class Blocks : MonoBehaviour {
         }
         else
         {
-            _duration *= doubleDurationMultipllier;
+            _duration *= doubleDurationMultiplier;
         }
         
         Debug.Log("_duration : " + _duration);

@@ -68,7 +68,7 @@ public class LevelManager : MonoBehaviour
 
     [HideInInspector] public int SELECTED_LEVEL_SYSTEM_INDEX = -1;
 
-    int[] EasyArray, MidiumArray, HardArray, ExpertArray;
+    int[] EasyArray, MediumArray, HardArray, ExpertArray;
 
     private void Awake()
     {
@@ -147,7 +147,7 @@ public class LevelManager : MonoBehaviour
             0, 1, 2, 3, 5, 6
         };
 
-        MidiumArray = new int[]
+        MediumArray = new int[]
         {
             0, 1, 2, 3, 5, 6, 7
         };
@@ -452,10 +452,10 @@ public class LevelManager : MonoBehaviour
             stageInfo.debugText = "medium: " + randomStage_ID;
         }
 
-        int idgen = Random.Range(0, MidiumArray.Length);
-        stageInfo.outerCircleMovementType = GetMovementType(MidiumArray[idgen]);
-        idgen = Random.Range(0, MidiumArray.Length);
-        stageInfo.outerCircle2MovementType = GetMovementType(MidiumArray[idgen]);
+        int idgen = Random.Range(0, MediumArray.Length);
+        stageInfo.outerCircleMovementType = GetMovementType(MediumArray[idgen]);
+        idgen = Random.Range(0, MediumArray.Length);
+        stageInfo.outerCircle2MovementType = GetMovementType(MediumArray[idgen]);
 
         return stageInfo;
     }

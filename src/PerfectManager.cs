@@ -413,9 +413,9 @@ public class PerfectManager : MonoBehaviour {
             perfectTimer = Mathf.Max(perfectTimer, 0f);
             // Opacity runs from 0 to 1 as the timer goes from 0 to PERFECT_TIME; after 1 second of
             // shooting it is 0.5.
-            float n = perfectTimer / PERFECT_TIME;
-            perfectRoadMaterial.SetFloat("_OpacityLevel", n);
-            perfectRoad.SetActive(n > 0f);
+            float opacity = perfectTimer / PERFECT_TIME;
+            perfectRoadMaterial.SetFloat("_OpacityLevel", opacity);
+            perfectRoad.SetActive(opacity > 0f);
 
             if (perfectTimer >= PERFECT_TIME) {
                 isInPerfecMode = true;
@@ -467,9 +467,9 @@ public class PerfectManager : MonoBehaviour {
         }
     }
 
-    public void SendParticleForPerfectMode(float endPositionnZ) {
+    public void SendParticleForPerfectMode(float endPositionZ) {
 
-        StartCoroutine(SendParticle(endPositionnZ));
+        StartCoroutine(SendParticle(endPositionZ));
     }
 
     IEnumerator SendParticle(float endPositionZ) {
@@ -509,28 +509,28 @@ public class PerfectManager : MonoBehaviour {
     /// active, then groups them for dropping.
     /// </summary>
     public List<List<DroppingObstacleSlice>> getGroupListForBlockController(BlockController bc) {
-        List<Transform> t = new List<Transform>();
-        foreach (Transform transform in bc.outerCircle.transform) {
-            DroppingObstacleSlice dos = transform.gameObject.GetComponent<DroppingObstacleSlice>();
-            if (transform.gameObject.activeInHierarchy && dos != null) {
-                t.Add(transform);
+        List<Transform> slices = new List<Transform>();
+        foreach (Transform slice in bc.outerCircle.transform) {
+            DroppingObstacleSlice dos = slice.gameObject.GetComponent<DroppingObstacleSlice>();
+            if (slice.gameObject.activeInHierarchy && dos != null) {
+                slices.Add(slice);
             }
         }
         if (Values.CiftEngelActiveStatus) {
-            foreach (Transform transform in bc.outerCircleType1.transform) {
-                DroppingObstacleSlice dos = transform.gameObject.GetComponent<DroppingObstacleSlice>();
-                if (transform.gameObject.activeInHierarchy && dos != null) {
-                    t.Add(transform);
+            foreach (Transform slice in bc.outerCircleType1.transform) {
+                DroppingObstacleSlice dos = slice.gameObject.GetComponent<DroppingObstacleSlice>();
+                if (slice.gameObject.activeInHierarchy && dos != null) {
+                    slices.Add(slice);
                 }
             }
         }
         List<List<DroppingObstacleSlice>> groupList = new List<List<DroppingObstacleSlice>>();
         // Type 1 joins neighbouring slices into shared groups; any other value gives each slice
         // its own group.
-        bool isDestructionTypeNotEquals0 = FirebaseController.FeverModeObstacleDestructionTypeValue == 1;
-        if (isDestructionTypeNotEquals0) {
-            foreach (var transform in t) {
-                var dos = transform.gameObject.GetComponent<DroppingObstacleSlice>();
+        bool joinNeighbouringSlices = FirebaseController.FeverModeObstacleDestructionTypeValue == 1;
+        if (joinNeighbouringSlices) {
+            foreach (var slice in slices) {
+                var dos = slice.gameObject.GetComponent<DroppingObstacleSlice>();
                 if (dos == null) {
                     continue;
                 }
@@ -542,13 +542,13 @@ public class PerfectManager : MonoBehaviour {
                     // Slices next to each other by sibling index share a group. Index 35 is
                     // treated as the last slice, wrapping round to index 0, so a run across the
                     // end merges with the group that starts at 0.
-                    if (transform.GetSiblingIndex() - lastAddedGroup[lastAddedGroup.Count - 1].transform.GetSiblingIndex() == 1) {
-                        if (transform.GetSiblingIndex() == 35 && groupList.Count > 0 && groupList[0].Count > 0 && groupList[0][0].transform.transform.GetSiblingIndex() == 0 && lastAddedGroup != groupList[0]) {
+                    if (slice.GetSiblingIndex() - lastAddedGroup[lastAddedGroup.Count - 1].transform.GetSiblingIndex() == 1) {
+                        if (slice.GetSiblingIndex() == 35 && groupList.Count > 0 && groupList[0].Count > 0 && groupList[0][0].transform.transform.GetSiblingIndex() == 0 && lastAddedGroup != groupList[0]) {
                             lastAddedGroup.AddRange(groupList[0]);
                             groupList.RemoveAt(0);
                         }
                         lastAddedGroup.Add(dos);
-                    } else if (transform.GetSiblingIndex() == 35) {
+                    } else if (slice.GetSiblingIndex() == 35) {
                         if (groupList.Count > 0 && groupList[0].Count > 0 && groupList[0][0].transform.transform.GetSiblingIndex() == 0) {
                             groupList[0].Add(dos);
                         } else {
@@ -562,8 +562,8 @@ public class PerfectManager : MonoBehaviour {
                 }
             }
         } else {
-            foreach (var transform in t) {
-                var dos = transform.gameObject.GetComponent<DroppingObstacleSlice>();
+            foreach (var slice in slices) {
+                var dos = slice.gameObject.GetComponent<DroppingObstacleSlice>();
                 if (dos != null) {
                     groupList.Add(new List<DroppingObstacleSlice>());
                     groupList[groupList.Count - 1].Add(dos);

@@ -82,11 +82,11 @@ public class SettingsPanel : MonoBehaviour
 			Sequence soundbtn2 = DOTween.Sequence();
 			soundbtn2.AppendInterval(0.1f);
 			soundbtn2.Append(ShortcutExtensions46.DOFade(soundButton, 1f, 0.3f));
-			Sequence vibrationbtn2 = DOTween.Sequence();
-			vibrationbtn2.AppendInterval(0.2f);
-			vibrationbtn2.Append(ShortcutExtensions46.DOFade(restoreButton, 1f, 0.3f));
+			Sequence restorebtn2 = DOTween.Sequence();
+			restorebtn2.AppendInterval(0.2f);
+			restorebtn2.Append(ShortcutExtensions46.DOFade(restoreButton, 1f, 0.3f));
 			soundbtn2.Play();
-			vibrationbtn2.Play().OnComplete(delegate
+			restorebtn2.Play().OnComplete(delegate
 			{
 				isAnimationPlaying = false;
 			});

@@ -226,8 +226,8 @@ public class SpecialModeManager : MonoBehaviour
         specialModeCompletedLevelText.text = "" + LAST_COMPLETED_SPECIAL_MODE_LEVEL_INDEX;
         
         // Sprite of the next milestone character; -1 from IndexOf falls back to the last sprite.
-        int defIndex = toGiveCharLevelList.IndexOf(getNextMissionLevelIdToReach());
-        specialCharImage.sprite = specialImageSpriteList[defIndex < 0 ? specialImageSpriteList.Count - 1 : defIndex];
+        int spriteIndex = toGiveCharLevelList.IndexOf(getNextMissionLevelIdToReach());
+        specialCharImage.sprite = specialImageSpriteList[spriteIndex < 0 ? specialImageSpriteList.Count - 1 : spriteIndex];
         
         
         shootCounterHeaderPanel.SetActive(false);
@@ -442,8 +442,8 @@ public class SpecialModeManager : MonoBehaviour
             
              specialModeProgressBarFg.DOFillAmount(1, 1).Play().OnComplete(() =>
              {
-                 int defIndex = toGiveCharLevelList.IndexOf(LAST_COMPLETED_SPECIAL_MODE_LEVEL_INDEX - 1);
-                 specialCharImageForUnlockedPanel.sprite = specialImageSpriteList[defIndex<0 ? specialImageSpriteList.Count -1 :defIndex];
+                 int spriteIndex = toGiveCharLevelList.IndexOf(LAST_COMPLETED_SPECIAL_MODE_LEVEL_INDEX - 1);
+                 specialCharImageForUnlockedPanel.sprite = specialImageSpriteList[spriteIndex<0 ? specialImageSpriteList.Count -1 :spriteIndex];
                  specialModeCompletedPanel.SetActive(false);
                  characterUnlockedPanel.SetActive(true);
              });

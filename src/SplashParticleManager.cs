@@ -25,25 +25,25 @@ public class SplashParticleManager : MonoBehaviour
 
     public void PlaySplashParticle(Transform part, Color color)
     {
-        int defIndex = splashParticleIndex %splashParticles.Count;
+        int particleIndex = splashParticleIndex %splashParticles.Count;
         
      
         // Set in world space before reparenting, so the splash sits at fixed x/y and just ahead of
         // the part's z.
-        splashParticles[defIndex].transform.position =
+        splashParticles[particleIndex].transform.position =
             new Vector3(0, 0.85f, part.position.z - 0.45f);
   
-        splashParticles[defIndex].transform.SetParent(part);
+        splashParticles[particleIndex].transform.SetParent(part);
 
 
-        ParticleSystem ps1 = splashParticles[defIndex];
+        ParticleSystem ps1 = splashParticles[particleIndex];
         ps1.startColor = color;
         
         // Each pooled system must have a child ParticleSystem at index 0 that gets the same color.
-        ParticleSystem ps2 = splashParticles[defIndex].transform.GetChild(0).GetComponent<ParticleSystem>();
+        ParticleSystem ps2 = splashParticles[particleIndex].transform.GetChild(0).GetComponent<ParticleSystem>();
         ps2.startColor = color;
 
-        splashParticles[defIndex].Play();
+        splashParticles[particleIndex].Play();
 
 
         splashParticleIndex++;

@@ -42,7 +42,7 @@ public class UiManager : MonoBehaviour
 
     private bool isSecondChanceAvailableForBonus;
 
-    private float marketPannerInnerLocalPosY;
+    private float marketPanelInnerLocalPosY;
 
     void Awake()
     {
@@ -69,7 +69,7 @@ public class UiManager : MonoBehaviour
 
         // Taken from the inner panel's layout position before any tween moves it. hideMarketPanel
         // slides the panel back to this Y.
-        marketPannerInnerLocalPosY = marketPanelInner.transform.localPosition.y;
+        marketPanelInnerLocalPosY = marketPanelInner.transform.localPosition.y;
     }
 
     public bool isAnyPanelActive()
@@ -251,7 +251,7 @@ public class UiManager : MonoBehaviour
         // The background hides at once. The inner panel and the market button only change after
         // the slide-out ends, so the button never reappears mid-animation.
         marketPanelBg.gameObject.SetActive(false);
-        marketPanelInner.DOLocalMoveY(marketPannerInnerLocalPosY, 0.75f).OnComplete(() =>
+        marketPanelInner.DOLocalMoveY(marketPanelInnerLocalPosY, 0.75f).OnComplete(() =>
         {
             marketPanelInner.gameObject.SetActive(false);
             marketBtnGO.SetActive(true);
