@@ -34,7 +34,6 @@ public class AdManager : MonoBehaviour
 
     bool isRewardedGet = false;
     bool showRewardedForBonus = false;
-    static Action fl;
 
     private void Awake()
     {

@@ -799,8 +799,6 @@ public class Blocks : MonoBehaviour {
 
    IEnumerator startFanningThread ()
    {
-       float normalLevelOnePartLocalScaleY = 2.54f;
-       float mapLevelOnePartLocalScaleY = 2.49f;
        float bonusLevelOnePartLocalScaleY = 0.78f;
        
       if (GameManager.instance.isInBonusMode() || GameManager.instance.isInMapMode())

@@ -328,9 +328,7 @@ public class GameManager : MonoBehaviour
             if (isInBonusMode())
             {
                 Blocks bonusCircle = getCurrentBlockController().bonusCircle;
-                float dist = bonusCircle.transform.localEulerAngles.z;
                 float AddedValue = bonusCircle.speed * dt;
-                dist += AddedValue;
                 float minAngle = 999;
                 int minAngleIndex = 0;
                 float minAngleDif = 0;
@@ -379,7 +377,6 @@ public class GameManager : MonoBehaviour
                 if(!PerfectManager.instance.canPlayerBeKilled())
                 {
                     Blocks innerCircle_1 = getCurrentBlockController().innerCircle;
-                    bool isWomCw_1 = getCurrentBlockController().innerCircle.isCw;
                     innerCircle_1.aPartIsDestroyed(ball.ballColor, ball.transform.position.y, null);
                     CreateFakeBallForGoForward(ball, ball.transform.position);
                     return;
@@ -388,9 +385,7 @@ public class GameManager : MonoBehaviour
                 Blocks innerCircle = getCurrentBlockController().innerCircle;
                 Blocks outerCircle = getCurrentBlockController().outerCircle;
 
-                float dist_o = outerCircle.transform.localEulerAngles.z;
                 float AddedValue_O = outerCircle.AddedValue(dt);
-                dist_o += AddedValue_O;
                 float minAngle_O = 999;
                 int minAngleIndex_O = 0;
                 float minAngleDif_O = 0;
@@ -501,10 +496,7 @@ public class GameManager : MonoBehaviour
                 {
                     possibleHitList.Clear();
                     Blocks innerCircle_1 = getCurrentBlockController().innerCircle;
-                    bool isWomCw_1 = getCurrentBlockController().innerCircle.isCw;
-                    float dist = innerCircle_1.transform.localEulerAngles.z;
                     AddedValue_O = innerCircle_1.speed * dt;
-                    dist += AddedValue_O;
                     minAngle_O = 999;
                     minAngleIndex_O = 0;
                     minAngleDif_O = 0;

@@ -199,8 +199,7 @@ public class MarketManager : MonoBehaviour
         {
             // Every item is checked even after one returns true; the marker is only ever switched
             // on here, never off.
-            bool controller = item.controlBuyableState();
-            if (controller)
+            if (item.controlBuyableState())
             {
                 marketButtonMarker.SetActive(true);
             }
@@ -209,8 +208,7 @@ public class MarketManager : MonoBehaviour
 
         foreach (var item in marketItemsRoads)
         {
-            bool controller = item.controlBuyableState();
-            if (controller)
+            if (item.controlBuyableState())
             {
                 marketButtonMarker.SetActive(true);
             }

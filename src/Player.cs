@@ -215,7 +215,6 @@ public class Player : MonoBehaviour
 			Vector2 mousePos=Input.mousePosition;
 			if(mousePos.y<Screen.height*0.8f){
 				RectTransform rect = PerfectManager.instance.nearMissButton.transform.GetComponent<RectTransform>();
-				Vector2 mousePositionInCanvas=new Vector2(mousePos.x / Screen.width,mousePos.y / Screen.height);
 				Vector3 localMousePosition = rect.InverseTransformPoint(Input.mousePosition);
 				if (rect.rect.Contains(localMousePosition) && PerfectManager.instance.isPerfectButtonClickable()) {
 					isPressing=false;
@@ -355,8 +354,6 @@ public class Player : MonoBehaviour
 		if(PaintBallPool.instance!=null)
 		PaintBallPool.instance.deActiveAllBalls();
 		playFlyAnim();
-		float x=transform.position.y;
-		float y=transform.position.z;
 		DOTween.Kill(transform);
 		zTargetPosition=transform.position.z+8;
 		yTargetPosition=transform.position.y+3.2f;

@@ -472,18 +472,16 @@ public class SpecialModeManager : MonoBehaviour
     /// </summary>
     public void onvalueChanged()
     {
-        string str = specialModeLevelInputField.text;
+        int missionNumber;
 
-        int a = 1;
+        int.TryParse(specialModeLevelInputField.text, out missionNumber);
 
-        int.TryParse(str, out a);
-
-        if (a < 1)
+        if (missionNumber < 1)
         {
-            a = 1;
+            missionNumber = 1;
         }
 
-        LAST_COMPLETED_SPECIAL_MODE_LEVEL_INDEX = a;
+        LAST_COMPLETED_SPECIAL_MODE_LEVEL_INDEX = missionNumber;
 
         if (LAST_COMPLETED_SPECIAL_MODE_LEVEL_INDEX > specialModeLevelSystem.levelList.Count)
         {
