@@ -14,10 +14,6 @@ public class BallPool : MonoBehaviour
     int MAX_NUMBER_OF_BALL = 30;
     public List<GameObject> ballPrefabs;
 
-    public BallPool()
-    {
-    }
-
     void Awake()
     {
         instance = this;

@@ -52,33 +52,33 @@ public class BonusParticleAnimator : MonoBehaviour
             if (level % 3 == 1)
             {
                 bonusParticleContainer.position = BonusP0_0.position;
-                bonusParticleContainer.transform.DOMove(BonusP1_1.position, 1.0f);
+                bonusParticleContainer.DOMove(BonusP1_1.position, 1.0f);
             }
             else if (level % 3 == 2)
             {
                 bonusParticleContainer.position = BonusP2_0.position;
-                bonusParticleContainer.transform.DOMove(BonusP3_1.position, 1.0f);
+                bonusParticleContainer.DOMove(BonusP3_1.position, 1.0f);
             }
         }
         else if (level % 5 == 1)
         {
             bonusParticleContainer.position = BonusP0_0.position;
-            bonusParticleContainer.transform.DOMove(BonusP0_1.position, 1.0f);
+            bonusParticleContainer.DOMove(BonusP0_1.position, 1.0f);
         }
         else if (level % 5 == 2)
         {
             bonusParticleContainer.position = BonusP1_0.position;
-            bonusParticleContainer.transform.DOMove(BonusP1_1.position, 1.0f);
+            bonusParticleContainer.DOMove(BonusP1_1.position, 1.0f);
         }
         else if (level % 5 == 3)
         {
             bonusParticleContainer.position = BonusP2_0.position;
-            bonusParticleContainer.transform.DOMove(BonusP2_1.position, 1.0f);
+            bonusParticleContainer.DOMove(BonusP2_1.position, 1.0f);
         }
         else if (level % 5 == 4)
         {
             bonusParticleContainer.position = BonusP3_0.position;
-            bonusParticleContainer.transform.DOMove(BonusP3_1.position, 1.0f);
+            bonusParticleContainer.DOMove(BonusP3_1.position, 1.0f);
         }
 
         // Flashing starts at once, so it overlaps the one-second move rather than following it.

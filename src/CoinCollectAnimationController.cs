@@ -44,7 +44,7 @@ public class CoinCollectAnimationController : MonoBehaviour
         // from that point.
         newCoinT.anchoredPosition = WorldObject_ScreenPosition;
         
-        StartCoroutine(StartEffect(newCoinT.transform.position));
+        StartCoroutine(StartEffect(newCoinT.position));
     }
 
     IEnumerator StartEffect(Vector3 startPos)

@@ -171,9 +171,9 @@ public class ColorManager : MonoBehaviour
             curvyRoadMaterial.SetTexture("_TextureSample0", worldTheme.curvyRoadTexture);
             yanYuzeyMaterial.SetTexture("_TextureSample0", worldTheme.yanYuzeyTexture);
 
-            // The default game mode shows the theme's world root by index; any other mode shows
+            // Normal mode shows the theme's world root by index; any other mode shows
             // the special world object.
-            if (GameManager.instance.gameMode == default(GameMode))
+            if (GameManager.instance.gameMode == GameMode.NORMAL_MODE)
                 worldParentObjects[worldTheme.worldParentIndex].SetActive(true);
             else
                 specialWorldGo.SetActive(true);

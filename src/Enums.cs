@@ -10,9 +10,6 @@ public enum GameState
     INGAME
 }
 
-/// <summary>
-/// ColorManager compares with default(GameMode), so NORMAL_MODE is the first member.
-/// </summary>
 public enum GameMode
 {
     NORMAL_MODE,

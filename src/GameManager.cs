@@ -1280,7 +1280,7 @@ public class GameManager : MonoBehaviour
         }
         if (gameMode == GameMode.NORMAL_MODE && PaintMode && FirebaseController.UseSingleColorAfterBonusLevel)
         {
-            if (instance.isFirstLevelAfterBonus())
+            if (isFirstLevelAfterBonus())
             {
                 if (isCurrentBlockEvenOrNot())
                 {
@@ -1367,8 +1367,7 @@ public class GameManager : MonoBehaviour
         {
             for (int i = 0; i < 97; i++)
             {
-                BlockController bc = null;
-                bc = Instantiate(blockControllPrefab_WithObstacles).GetComponent<BlockController>();
+                BlockController bc = Instantiate(blockControllPrefab_WithObstacles).GetComponent<BlockController>();
                 bc.gameObject.SetActive(false);
                 blockControllerList.Add(bc);
             }

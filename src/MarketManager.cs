@@ -141,7 +141,7 @@ public class MarketManager : MonoBehaviour
     void updateGoldText()
     {
         // "N0" adds group separators and drops decimals, per the current culture.
-        goldText.text = string.Empty + userCoinCount.ToString("N0");
+        goldText.text = userCoinCount.ToString("N0");
     }
 
     public void updateProgress()

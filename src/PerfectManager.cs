@@ -459,7 +459,7 @@ public class PerfectManager : MonoBehaviour {
     public void doGravityEffect(Vector3 pos, List<List<DroppingObstacleSlice>> groupList) {
 
         foreach (List<DroppingObstacleSlice> dosList in groupList) {
-            PerfectModeGravityDropper pmgd = Instantiate(perfectModeGravityDropperPrefab) as PerfectModeGravityDropper;
+            PerfectModeGravityDropper pmgd = Instantiate(perfectModeGravityDropperPrefab);
             pmgd.gameObject.SetActive(true);
             pmgd.startDropping(pos, dosList);
 
@@ -487,7 +487,7 @@ public class PerfectManager : MonoBehaviour {
             if (bc != null) {
                 explosionParticleGo.transform.position = new Vector3(0, 0.85f, bc.transform.position.z - 0.45f);
             }
-            _ballGo.gameObject.SetActive(true);
+            _ballGo.SetActive(true);
 
             _ballGo.transform.DOMove(new Vector3(0, Player.instance.transform.position.y - 0.2f, endPositionZ), dur).OnComplete(() => {
                 Destroy(_ballGo);
@@ -543,13 +543,13 @@ public class PerfectManager : MonoBehaviour {
                     // treated as the last slice, wrapping round to index 0, so a run across the
                     // end merges with the group that starts at 0.
                     if (slice.GetSiblingIndex() - lastAddedGroup[lastAddedGroup.Count - 1].transform.GetSiblingIndex() == 1) {
-                        if (slice.GetSiblingIndex() == 35 && groupList.Count > 0 && groupList[0].Count > 0 && groupList[0][0].transform.transform.GetSiblingIndex() == 0 && lastAddedGroup != groupList[0]) {
+                        if (slice.GetSiblingIndex() == 35 && groupList.Count > 0 && groupList[0].Count > 0 && groupList[0][0].transform.GetSiblingIndex() == 0 && lastAddedGroup != groupList[0]) {
                             lastAddedGroup.AddRange(groupList[0]);
                             groupList.RemoveAt(0);
                         }
                         lastAddedGroup.Add(dos);
                     } else if (slice.GetSiblingIndex() == 35) {
-                        if (groupList.Count > 0 && groupList[0].Count > 0 && groupList[0][0].transform.transform.GetSiblingIndex() == 0) {
+                        if (groupList.Count > 0 && groupList[0].Count > 0 && groupList[0][0].transform.GetSiblingIndex() == 0) {
                             groupList[0].Add(dos);
                         } else {
                             groupList.Add(new List<DroppingObstacleSlice>());

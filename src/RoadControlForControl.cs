@@ -16,7 +16,7 @@ public class RoadControlForControl : MonoBehaviour {
 		if(!developmentMode){
 			for(int i=0;i<roadsSequences.Count;i++){
 				for(int j=0;j<roadsSequences[i].roadsForEndless.Count;j++){
-					roadsSequences[i].roadsForEndless[j].gameObject.SetActive(false);
+					roadsSequences[i].roadsForEndless[j].SetActive(false);
 				}
 			}
 		}

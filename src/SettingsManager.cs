@@ -308,7 +308,7 @@ public class SettingsManager : MonoBehaviour {
 		// clears the Z offset. Turning it on jumps to the camera tab.
 		if (!this.useCustomCamera) {
 			cameraPlayerZDistance = 0;
-			Player.instance.cameraContainer.transform.position = Player.instance.transform.position;
+			Player.instance.cameraContainer.position = Player.instance.transform.position;
 		} else {
 			this.activeTabIndex = 4;
 			arrangeTabs ();
@@ -373,7 +373,7 @@ public class SettingsManager : MonoBehaviour {
 		// Slider 0..1 maps to 0.7..1.1, stored as a whole percentage: 0.5 gives 0.9, stored as 90
 		// and shown as "0.9".
 		Values.DOUBLE_OBSTACLE_DURATION_MULTIPLIER = Convert.ToInt32 ((0.7f + sliderDoubleObstacleDuration.value * 0.4f) * 100);
-		sliderDoubleObstacleValueText.text = Math.Round(((float)Values.DOUBLE_OBSTACLE_DURATION_MULTIPLIER)/100f, 2) + "";
+		sliderDoubleObstacleValueText.text = Math.Round(Values.DOUBLE_OBSTACLE_DURATION_MULTIPLIER/100f, 2) + "";
 	}
 
 	/// <summary>

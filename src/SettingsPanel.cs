@@ -29,12 +29,12 @@ public class SettingsPanel : MonoBehaviour
 
 	private void Awake()
 	{
-		SettingsPanel.instance = this;
+		instance = this;
 		// settingsOn starts true and SettingsButtonClicked runs immediately, so the menu begins
 		// collapsing and ends hidden.
 		settingsOn = true;
-		vibrationButton.gameObject.GetComponent<Button>().onClick.AddListener(VibrationButtonClicked);
-		soundButton.gameObject.GetComponent<Button>().onClick.AddListener(SoundButtonClicked);
+		vibrationButton.GetComponent<Button>().onClick.AddListener(VibrationButtonClicked);
+		soundButton.GetComponent<Button>().onClick.AddListener(SoundButtonClicked);
 		SettingsButtonClicked();
 		// Applies the saved settings at startup. This relies on VibrationManager.instance and
 		// SoundManager.instance already being set.
@@ -55,13 +55,13 @@ public class SettingsPanel : MonoBehaviour
 		isAnimationPlaying = true;
 		if (settingsOn)
 		{
-			ShortcutExtensions46.DOFade(restoreButton, 0f, 0.3f);
+			restoreButton.DOFade(0f, 0.3f);
 			Sequence soundbtn = DOTween.Sequence();
 			soundbtn.AppendInterval(0.1f);
-			soundbtn.Append(ShortcutExtensions46.DOFade(soundButton, 0f, 0.3f));
+			soundbtn.Append(soundButton.DOFade(0f, 0.3f));
 			Sequence vibrationbtn = DOTween.Sequence();
 			vibrationbtn.AppendInterval(0.2f);
-			vibrationbtn.Append(ShortcutExtensions46.DOFade(vibrationButton, 0f, 0.3f));
+			vibrationbtn.Append(vibrationButton.DOFade(0f, 0.3f));
 			soundbtn.Play();
 			vibrationbtn.Play().OnComplete(delegate
 			{
@@ -78,13 +78,13 @@ public class SettingsPanel : MonoBehaviour
 			soundButton.gameObject.SetActive(true);
 			vibrationButton.gameObject.SetActive(true);
 			restoreButton.gameObject.SetActive(true);
-			ShortcutExtensions46.DOFade(vibrationButton, 1f, 0.3f);
+			vibrationButton.DOFade(1f, 0.3f);
 			Sequence soundbtn2 = DOTween.Sequence();
 			soundbtn2.AppendInterval(0.1f);
-			soundbtn2.Append(ShortcutExtensions46.DOFade(soundButton, 1f, 0.3f));
+			soundbtn2.Append(soundButton.DOFade(1f, 0.3f));
 			Sequence restorebtn2 = DOTween.Sequence();
 			restorebtn2.AppendInterval(0.2f);
-			restorebtn2.Append(ShortcutExtensions46.DOFade(restoreButton, 1f, 0.3f));
+			restorebtn2.Append(restoreButton.DOFade(1f, 0.3f));
 			soundbtn2.Play();
 			restorebtn2.Play().OnComplete(delegate
 			{

@@ -393,7 +393,7 @@ public class SpecialModeManager : MonoBehaviour
         specialModeCompletedPanel.SetActive(false);
         specialModeFailedPanel.SetActive(false);
 
-        specialModeContainerPanel.gameObject.SetActive(false);
+        specialModeContainerPanel.SetActive(false);
         
         startPanelSpecialModeActiveButton.SetActive(false);
         startPanelSpecialModePassiveButton.SetActive(false);

@@ -541,8 +541,8 @@ public class UiManager : MonoBehaviour
     {
         // N0 adds group separators and drops decimals using the current culture, e.g. 12345
         // becomes "12,345" in en-US.
-        gameOverWithoutSecondChanceBestScoreText.text = string.Empty + GameManager.instance.BEST_SCORE.ToString("N0");
-        gameOverWithoutSecondChanceLastScoreText.text = string.Empty + GameManager.instance.score.ToString("N0");
+        gameOverWithoutSecondChanceBestScoreText.text = GameManager.instance.BEST_SCORE.ToString("N0");
+        gameOverWithoutSecondChanceLastScoreText.text = GameManager.instance.score.ToString("N0");
 
         gameOverPanel.SetActive(false);
         gamePanel.SetActive(false);
