@@ -149,7 +149,7 @@ public class AdManager : MonoBehaviour
 
         // Restores the base cooldown when this instance starts. Otherwise the static value keeps
         // growing with each interstitial shown.
-        interstitialCooldown = 30;
+        interstitialCooldown = defaultAdInterval;
     }
 
     private void SdkInitialized()

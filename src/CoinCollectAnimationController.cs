@@ -66,8 +66,8 @@ public class CoinCollectAnimationController : MonoBehaviour
                 coinTransform.gameObject.SetActive(false);
             });
 
-            // The scale tween outlasts the 0.75-second move, so the coin is already hidden before
-            // it reaches full size.
+            // The 0.75-second scale tween outlasts the 0.5-second move, so the coin is already
+            // hidden before it reaches full size.
             coinTransform.DOScale(Vector3.one * 0.7f, 0.75f);
 
             // Index only grows; with five per burst and a short list, coins still in flight can be
