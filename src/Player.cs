@@ -249,21 +249,21 @@ public class Player : MonoBehaviour
 					lastPerfectShootTime+=TIME_INTERVAL_BETWEEN_TWO_BALL;
 
 
-					Ball go;
+					Ball ball;
 					if(GameManager.PaintMode){
-						go=PaintBallPool.instance.getABall();
-						go.setBallSkin();
+						ball=PaintBallPool.instance.getABall();
+						ball.setBallSkin();
 					}
 					else{
-						go=BallPool.instance.getABall();
+						ball=BallPool.instance.getABall();
 					}
-					go.gameObject.transform.position=new Vector3(0,transform.position.y-0.1f,getPlayerExactPos()+0.25f+exactPos);
+					ball.transform.position=new Vector3(0,transform.position.y-0.1f,getPlayerExactPos()+0.25f+exactPos);
 					if(SettingsManager.instance!=null &&SettingsManager.instance.toggleForShowBallInsteadOfChar.isOn){
-						go.gameObject.transform.position=coloredBallGo.transform.position;
+						ball.transform.position=coloredBallGo.transform.position;
 					}
 					remainingBallCount--;
 					SpecialModeManager.instance.updateRemainingBallCount(remainingBallCount);
-					go.gameObject.SetActive(true);
+					ball.gameObject.SetActive(true);
 					updatePlayerBallColor(true);
 						PerfectManager.instance.ShootStarted();
 						if(isFirstTimeShoot){
